@@ -1,0 +1,10 @@
+namespace Garnonex.Plugin.Base.Panels.State
+{
+    public interface IScriptingDto
+    {
+        /// <summary>
+        /// Returns the object to hand across to the scripting side.
+        /// </summary>
+        object ObjectForTransfer();
+    }
+}
