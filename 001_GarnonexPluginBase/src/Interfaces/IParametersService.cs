@@ -4,7 +4,6 @@ namespace Garnonex.Plugin.Base.Interfaces
     using Garnonex.Plugin.Base.Services.Errors;
     using elteTec.Common.Result;
     using Autodesk.Revit.DB;
-    using Autodesk.Revit.UI;
     using Garnonex.Plugin.Base.Application.Logging;
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Garnonex.Plugin.Base.Application.Constants;
 using Garnonex.Plugin.Base.Application.Logging;
 using Garnonex.Plugin.Base.Application.Settings;
 using Garnonex.Plugin.Base.Interfaces;
