@@ -483,7 +483,7 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
             string prev_id = null;
 
             // If we are associating to full product type, then we need to replace existing association
-            if (arg.associationType == Out_AssociateProductType.AssocType.AssocProductType)
+            if (arg.associationType == Out_AssociateProductType.AssocType.AssocElement)
             {
                 // Clear existing association, store previous state
                 var prevState = new AssociationState(ra, ParametersService);
@@ -506,7 +506,7 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
             }
 
             // If we are associating to product type materials parameters then we are not replacing existing association - only overwrite specific parameters
-            if (arg.associationType == Out_AssociateProductType.AssocType.AssocProductType ||
+            if (arg.associationType == Out_AssociateProductType.AssocType.AssocElement ||
                 arg.associationType == Out_AssociateProductType.AssocType.AssocMaterial)
             {
                 // material_id is a comma separated list of ids; an empty list means no materials

@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using selraDex.Plugin.Garnonex.Base.Models;
 using selraDex.Plugin.Garnonex.Base.Models.Association;
-using selraDex.Plugin.Garnonex.Base.Models.Matrix;
-using Garnonex.Plugin.Base.Application.UserSettings.Json;
 using Garnonex.Plugin.Base.Interfaces;
-using Garnonex.Plugin.Legacy.Base.Models.SpecTools;
-using Garnonex.Plugin.Legacy.Base.Scripting;
 using Newtonsoft.Json;
 
 namespace selraDex.Plugin.Garnonex.Base.Scripting

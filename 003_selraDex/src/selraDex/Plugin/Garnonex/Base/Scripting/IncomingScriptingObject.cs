@@ -6,7 +6,6 @@ using selraDex.Plugin.Garnonex.Base.Models;
 using selraDex.Plugin.Garnonex.Base.Service;
 using Garnonex.Plugin.Garnonex.Base.Scripting;
 using Garnonex.Plugin.Base.Panels.State;
-using Garnonex.Plugin.Base.Panels.State.DTOs;
 using Garnonex.Plugin.Base.Scripting;
 using Microsoft.Web.WebView2.Core;
 
@@ -16,6 +15,8 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
     /// Receives web messages from the page and routes them to the delegates that the scripting
     /// service sets.
     /// </summary>
+    [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDual)]
+    [System.Runtime.InteropServices.ComVisible(true)]
     public class IncomingScriptingObject : ScriptingObjectBase
     {
         private IDebugConsoleService _debugConsoleService;
@@ -70,7 +71,10 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
         }
 
         public void UpdateProperties(string documentId, string classificationPrefix, string updatePayload)
-        {}
+        {
+            var updates = Deserialize<Dictionary<string, List<QuavovexTypeProperty>>>(updatePayload);
+            UpdatePropertiesDelegate(documentId, classificationPrefix, updates);
+        }
 
         public string GetAllTypesInDocument(string classificationPrefix, string paramNamesPayload)
         {

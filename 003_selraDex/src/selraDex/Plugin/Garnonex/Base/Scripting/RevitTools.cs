@@ -3,12 +3,12 @@ using Autodesk.Revit.DB;
 
 namespace selraDex.Plugin.Garnonex.Base.Scripting
 {
-    public class RevitTools
+    public static class RevitTools
     {
         /// <summary>
         /// Null when no element is given.
         /// </summary>
-        public static string? model_id(Element? elem)
+        public static string? model_id(this Element? elem)
         {
             return elem?.Id.ToString();
         }
@@ -16,7 +16,7 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
         /// <summary>
         /// Formats as "family : type", for example "Basic Wall : Generic 200".
         /// </summary>
-        public static string? model_name(Element? elem)
+        public static string? model_name(this Element? elem)
         {
             if (elem == null) return null;
 

@@ -9,7 +9,6 @@ using Garnonex.Plugin.Base;
 using Garnonex.Plugin.Base.InteractionStats;
 using Garnonex.Plugin.Base.Interfaces;
 using Garnonex.Plugin.Base.Panels.State;
-using Garnonex.Plugin.Base.Panels.State.DTOs;
 using Garnonex.Plugin.Base.Versioning;
 using Garnonex.Plugin.Chorus.Base.Service;
 using Microsoft.Web.WebView2.Wpf;
@@ -71,6 +70,8 @@ namespace selraDex.Plugin.Garnonex.Base.Service
             _incomingScriptingObject.SelectInstancesOfTypesDelegate += ScriptingObject_SelectInstancesOfType;
             _incomingScriptingObject.UpdatePropertiesDelegate += ScriptingObject_UpdateProperties;
             _incomingScriptingObject.ProcessOutboundEventDelegate += ScriptingObject_ProcessOutboundEvent;
+            // The page calls the incoming object's methods as chrome.webview.hostObjects.garnonex.
+            browser?.CoreWebView2?.AddHostObjectToScript("garnonex", _incomingScriptingObject);
             _isInitialized = true;
         }
         
