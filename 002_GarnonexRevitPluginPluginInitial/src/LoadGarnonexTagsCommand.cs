@@ -37,7 +37,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             // dialog opens.
             if (doc.IsFamilyDocument)
             {
-                errorDailogService.ShowError(MessageTypeEnum.LoadTagsNoTagsInFamily, "", "");
+                errorDailogService.ShowError(MessageTypeEnum.LoadTagsError2, "", "");
 
                 return Result.Cancelled;
             }
@@ -47,7 +47,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             // dialog pointing at a folder that does not exist.
             if (!Directory.Exists(tagfolderPath))
             {
-                errorDailogService.ShowError(MessageTypeEnum.LoadTagsNoFolder, tagfolderPath, "");
+                errorDailogService.ShowError(MessageTypeEnum.LoadTagsError3, tagfolderPath, "");
                 return Result.Cancelled;
             }
 
@@ -73,21 +73,21 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
 
                     try
                     {
-                        // Filled through the ref argument with messages gathered across all the
+                        // Filled through the out argument with messages gathered across all the
                         // selected files.
                         string allErrors = "";
-                        if (familyService.LoadFamiliesIntoModelInteractice(errorDailogService, uiDoc, importFiles, ref allErrors))
+                        if (familyService.LoadFamiliesIntoModelInteractice(errorDailogService, uiDoc, importFiles, out allErrors))
                         {
                             // A true result can still carry per-file messages; those are shown as
                             // information instead of an error.
                             if (!string.IsNullOrEmpty(allErrors))
                             {
-                                errorDailogService.ShowInfo(MessageTypeEnum.LoadTagsNoTagsWarning, allErrors);
+                                errorDailogService.ShowInfo(MessageTypeEnum.LoadTagsSuccess, allErrors);
                             }
                         }
                         else
                         {
-                            errorDailogService.ShowError(MessageTypeEnum.LoadTags, allErrors, "");
+                            errorDailogService.ShowError(MessageTypeEnum.LoadTagsError1, allErrors, "");
                         }
                         // Both outcomes commit, so families that loaded before a reported failure
                         // stay in the model.
@@ -97,7 +97,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
                     {
                         // Only an exception undoes the whole batch.
                         t.RollBack();
-                        errorDailogService.ShowError(MessageTypeEnum.LoadTagsImport, "", "");
+                        errorDailogService.ShowError(MessageTypeEnum.LoadTagsError4, "", "");
                     }
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Garnonex.Plugin.Base.Panels.State;
 using Garnonex.Plugin.Base.Versioning;
@@ -9,6 +10,7 @@ using Garnonex.Plugin.Garnonex.Base.Scripting;
 using Garnonex.Plugin.Base.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using selraDex.Plugin.Garnonex.Base.Models;
 using selraDex.Plugin.Garnonex.Base.Service;
 
 namespace Garnonex.Tests
@@ -81,5 +83,15 @@ namespace Garnonex.Tests
         public bool RunningLatestVersion() => true;
         public Version GetInstalledVersion() => new Version(1, 2, 0);
         public string GetDownloadLatestUrl() => "http://download.example/";
+    }
+
+    internal class RecordingScripting : IGarnonexScriptingObjectService
+    {
+        public readonly List<DocumentState> Documents = new List<DocumentState>();
+        public readonly List<SelectionState> Selections = new List<SelectionState>();
+        public void Initialise(Microsoft.Web.WebView2.Wpf.WebView2 browser, IDockablePanelService panelService) { }
+        public void SetDocumentState(DocumentState state) => Documents.Add(state);
+        public void SetSelectionState(SelectionState state, Element element) => Selections.Add(state);
+        public void Idling(UIApplication uiApp) { }
     }
 }

@@ -18,16 +18,6 @@ namespace Garnonex.Tests
 {
     public class PanelSideTests
     {
-        private class RecordingScripting : IGarnonexScriptingObjectService
-        {
-            public readonly List<DocumentState> Documents = new List<DocumentState>();
-            public readonly List<SelectionState> Selections = new List<SelectionState>();
-            public void Initialise(Microsoft.Web.WebView2.Wpf.WebView2 browser, IDockablePanelService panelService) { }
-            public void SetDocumentState(DocumentState state) => Documents.Add(state);
-            public void SetSelectionState(SelectionState state, Element element) => Selections.Add(state);
-            public void Idling(UIApplication uiApp) { }
-        }
-
         [Fact]
         public void Controller_FollowsDocumentsAndSelection()
         {
