@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Garnonex.Plugin.Base.Help;
 using Garnonex.Plugin.Base.Ribbon;
 using Garnonex.Plugin.Base.Ribbon.Enums;
 using Garnonex.Plugin.Base.Ribbon.Models;
@@ -43,6 +44,26 @@ namespace Garnonex.Tests
 
             Assert.Same(about, visitor.FindItem(QuavovexRibbonPanel.GarnonexSupport, QuavovexRibbonItem.About));
             Assert.Null(visitor.FindItem(QuavovexRibbonPanel.Garnonex, QuavovexRibbonItem.About));
+        }
+
+        [Fact]
+        public void ContextualHelp_FeedbackGoesToFeedback_OthersAndTheWholeTabToSupport()
+        {
+            var model = new TestModel();
+            var app = new UIControlledApplication(new ControlledApplication(model.App));
+            app.CreateRibbonTab("GarnonexSpec");
+            var panel = app.CreateRibbonPanel("GarnonexSpec", "GarnonexSupport");
+            var feedback = panel.AddItem(new PushButtonData("Feedback", "Feedback", "a.dll", "Feedback"));
+            var about = panel.AddItem(new PushButtonData("About", "About", "a.dll", "About"));
+            var help = new ContextualHelpProvider(model.Settings, app);
+
+            help.SetContextualHelp(feedback, QuavovexRibbonItem.Feedback);
+            help.SetContextualHelp(about, QuavovexRibbonItem.About);
+            Assert.Equal(model.Settings.HelpLink_Feedback, feedback.GetContextualHelp().HelpPath);
+            Assert.Equal(model.Settings.HelpLink_Support, about.GetContextualHelp().HelpPath);
+
+            help.SetDefaultContextualHelp("GarnonexSpec");
+            Assert.Equal(model.Settings.HelpLink_Support, feedback.GetContextualHelp().HelpPath);
         }
 
         [Fact]
