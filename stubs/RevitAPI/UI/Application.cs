@@ -125,7 +125,7 @@ namespace Autodesk.Revit.UI
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
         {
             if (_panes.ContainsKey(id.Guid)) throw new ArgumentException($"The pane {title} is already registered.");
-            _panes[id.Guid] = new DockablePane(id, title, provider);
+            _panes[id.Guid] = new DockablePane(provider);
         }
 
         public DockablePane GetDockablePane(DockablePaneId id) =>

@@ -103,11 +103,8 @@ namespace Autodesk.Revit.UI
     {
         protected RibbonButton(ButtonData data) : base(data.Name)
         {
-            ItemText = data.Text;
             ToolTip = data.ToolTip;
         }
-
-        public string ItemText { get; set; }
         public ImageSource Image { get; set; }
         public ImageSource LargeImage { get; set; }
     }
@@ -218,15 +215,10 @@ namespace Autodesk.Revit.UI
         private DockablePaneProviderData _data;
         private bool _shown;
 
-        internal DockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
+        internal DockablePane(IDockablePaneProvider provider)
         {
-            Id = id;
-            Title = title;
             _provider = provider;
         }
-
-        public DockablePaneId Id { get; }
-        public string Title { get; }
 
         public void Show()
         {
