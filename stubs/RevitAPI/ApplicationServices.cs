@@ -40,9 +40,9 @@ namespace Autodesk.Revit.ApplicationServices
 
         public void RaiseDocumentOpened(Document document) => DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(document));
         public void RaiseDocumentCreated(Document document) => DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(document));
-        public void RaiseDocumentSaved(Document document) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(document));
-        public void RaiseDocumentSavedAs(Document document) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document));
-        public void RaiseDocumentSynchronizedWithCentral(Document document) => DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs(document));
+        public void RaiseDocumentSaved(Document document, RevitAPIEventStatus status = RevitAPIEventStatus.Succeeded) => DocumentSaved?.Invoke(this, new DocumentSavedEventArgs(document, status));
+        public void RaiseDocumentSavedAs(Document document, RevitAPIEventStatus status = RevitAPIEventStatus.Succeeded) => DocumentSavedAs?.Invoke(this, new DocumentSavedAsEventArgs(document, status));
+        public void RaiseDocumentSynchronizedWithCentral(Document document, RevitAPIEventStatus status = RevitAPIEventStatus.Succeeded) => DocumentSynchronizedWithCentral?.Invoke(this, new DocumentSynchronizedWithCentralEventArgs(document, status));
     }
 }
 
@@ -58,18 +58,26 @@ namespace Autodesk.Revit.Creation
 
 namespace Autodesk.Revit.DB.Events
 {
+    public enum RevitAPIEventStatus { Cancelled = -1, Succeeded = 0, Failed = 1 }
+
     public abstract class DocumentEventArgs : EventArgs
     {
-        protected DocumentEventArgs(Document document) { Document = document; }
+        protected DocumentEventArgs(Document document, RevitAPIEventStatus status = RevitAPIEventStatus.Succeeded)
+        {
+            Document = document;
+            Status = status;
+        }
 
         public Document Document { get; }
+        /// <summary>Whether the operation that raised a post event succeeded.</summary>
+        public RevitAPIEventStatus Status { get; }
     }
 
     public class DocumentOpenedEventArgs : DocumentEventArgs { public DocumentOpenedEventArgs(Document document) : base(document) { } }
     public class DocumentCreatedEventArgs : DocumentEventArgs { public DocumentCreatedEventArgs(Document document) : base(document) { } }
-    public class DocumentSavedEventArgs : DocumentEventArgs { public DocumentSavedEventArgs(Document document) : base(document) { } }
-    public class DocumentSavedAsEventArgs : DocumentEventArgs { public DocumentSavedAsEventArgs(Document document) : base(document) { } }
-    public class DocumentSynchronizedWithCentralEventArgs : DocumentEventArgs { public DocumentSynchronizedWithCentralEventArgs(Document document) : base(document) { } }
+    public class DocumentSavedEventArgs : DocumentEventArgs { public DocumentSavedEventArgs(Document document, RevitAPIEventStatus status) : base(document, status) { } }
+    public class DocumentSavedAsEventArgs : DocumentEventArgs { public DocumentSavedAsEventArgs(Document document, RevitAPIEventStatus status) : base(document, status) { } }
+    public class DocumentSynchronizedWithCentralEventArgs : DocumentEventArgs { public DocumentSynchronizedWithCentralEventArgs(Document document, RevitAPIEventStatus status) : base(document, status) { } }
 }
 
 namespace Autodesk.Revit.Attributes

@@ -48,5 +48,25 @@ namespace Garnonex.Tests
             Assert.Equal(new[] { "Brick", "Concrete" }, service.GetMaterials(model.Doc, model.WallType).Select(m => m.Name));
             Assert.Equal(new[] { "Steel" }, service.GetMaterials(model.Doc, model.DoorType).Select(m => m.Name));
         }
+
+        [Fact]
+        public void Materials_FoundDeepInTheLinkTree_AreKept_AndIdsNoDocumentHoldsAreSkipped()
+        {
+            var model = new TestModel();
+            Document Linked(string title, Document host)
+            {
+                var linked = new Document(model.App, title, "/models/" + title + ".rvt");
+                new RevitLinkType(host, linked.PathName);
+                return linked;
+            }
+            var a = Linked("A", model.Doc);
+            Linked("B", model.Doc);
+            var c = Linked("C", a);
+            Linked("D", a);
+            var steel = new Material(Linked("E", c), "Steel");
+            model.DoorType.MaterialIds.AddRange(new[] { steel.Id, new ElementId(999999999) });
+
+            Assert.Equal(new[] { "Steel" }, model.ElementService().GetMaterials(model.Doc, model.DoorType).Select(m => m.Name));
+        }
     }
 }

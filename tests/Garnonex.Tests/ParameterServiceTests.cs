@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Garnonex.Plugin.Base;
+using Garnonex.Plugin.Base.RevitOverrides;
+using Garnonex.Plugin.Base.Services;
 using Xunit;
 
 namespace Garnonex.Tests
@@ -61,6 +66,77 @@ namespace Garnonex.Tests
 
             Assert.True(service.RemoveProjectInfo(model.Doc));
             Assert.Null(model.Doc.ProjectInformation.LookupParameter("GarnonexSpec Project ID"));
+
+            model.Doc.ProjectInformation.AddParameter(new ExternalDefinition("GarnonexSpec Project ID", Guid.NewGuid()), "P0").IsReadOnly = true;
+            Assert.False(service.SetProjectInfo(model.Doc, "P1", "Tower"));
+        }
+
+        [Fact]
+        public void SetParameter_TypelessElementOrNoSharedReplacement_ReturnsFalse_AndLeavesNoTransactionOpen()
+        {
+            var model = new TestModel();
+            var service = model.ParameterService();
+            var level = new Element(model.Doc, "Level 1");
+
+            Assert.False(service.SetParameter(model.Doc, level, service.GetParameterInfo("GarnonexSpecSectionID", "S1", "Type")));
+            Assert.False(model.Doc.IsModifiable);
+
+            var walls = new CategorySet();
+            walls.Insert(model.WallType.Category);
+            using (var transaction = new Transaction(model.Doc, "Project parameter"))
+            {
+                transaction.Start();
+                model.Doc.ParameterBindings.Insert(new Definition("Legacy"), new TypeBinding(walls), GroupTypeId.General);
+                transaction.Commit();
+            }
+            Assert.False(service.SetParameter(model.Doc, model.WallType, service.GetParameterInfo("Legacy", "v", "Type")));
+        }
+
+        [Fact]
+        public void SetParameter_OnFamilyInstance_ReplacesTheFamilysOwnParameterWithTheSharedOne()
+        {
+            var model = new TestModel();
+            var service = model.ParameterService();
+            model.DoorType.AddParameter(new Definition("GarnonexSpecSectionID"), "old");
+            var info = service.GetParameterInfo("GarnonexSpecSectionID", "S1", "Type");
+
+            model.Settings.InstalledSharedParameterFile = "missing.txt";
+            Assert.False(service.SetParameter(model.Doc, model.Door, info));
+            Assert.Equal("old", model.Read(model.DoorType, "GarnonexSpecSectionID"));
+
+            model.Settings.InstalledSharedParameterFile = TestModel.SharedParameterFile;
+            Assert.True(service.SetParameter(model.Doc, model.Door, info));
+            var parameter = model.DoorType.LookupParameter("GarnonexSpecSectionID");
+            Assert.IsType<ExternalDefinition>(parameter.Definition);
+            Assert.Equal("S1", parameter.AsString());
+        }
+
+        [Fact]
+        public void FamilyParameterNumbers_ParseAlikeInEveryCulture_AndTextThatIsNoNumberFails()
+        {
+            var model = new TestModel();
+            var service = new FamilyParameterService(model.Logger, new SharedParameterFileService(), model.Settings);
+            var familyDocument = model.Doc.EditFamily(model.DoorType.Family);
+            ParameterInfo Width(string value) => new ParameterInfo("Width", value, "Type", "GarnonexSpec", SpecTypeId.Length, GroupTypeId.Geometry);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var transaction = new Transaction(familyDocument, "Width");
+                transaction.Start();
+                familyDocument.FamilyManager.AddParameter(new ExternalDefinition("Width", Guid.NewGuid(), SpecTypeId.Length), GroupTypeId.Geometry, false);
+
+                Assert.True(service.SetParameter(familyDocument, Width("2.5")).IsSucceeded);
+                Assert.True(service.SetParameter(familyDocument, Width("abc")).IsFailed);
+                transaction.Commit();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            familyDocument.LoadFamily(model.Doc, new FamilyLoadOptions(null, null));
+            Assert.Equal(2.5, model.DoorType.LookupParameter("Width").AsDouble());
         }
 
         [Fact]

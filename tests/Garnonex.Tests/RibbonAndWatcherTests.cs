@@ -75,6 +75,7 @@ namespace Garnonex.Tests
             var service = new SaveWatchService();
             service.ProjectSavedDelegate += saved.Add;
             service.Setup(new UIControlledApplication(controlled));
+            new SaveWatchService().Setup(new UIControlledApplication(controlled));
 
             controlled.RaiseDocumentSaved(model.Doc);
             controlled.RaiseDocumentSavedAs(model.Doc);

@@ -282,16 +282,17 @@ namespace Garnonex.Plugin.Base.Services
                         {
                             break;
                         }
-                        // A miss in the recursive search can overwrite a hit found earlier, so
-                        // only the last linked document's result is kept.
                         material = RecurseThroughChildren(linkdDoc, matId, titles);
+                        if (material != null)
+                        {
+                            break;
+                        }
                     }
 
                     
                 }
-                // If no document holds the id, material is still null at this point and reading Id
-                // throws.
-                if (!materialIds.Contains(material.Id))
+                // An id that no document holds is skipped.
+                if (material != null && !materialIds.Contains(material.Id))
                 {
                     materialIds.Add(material.Id);
                     ret.Add((Material)material);
@@ -367,6 +368,10 @@ namespace Garnonex.Plugin.Base.Services
                                 break;
                             }
                             ret = RecurseThroughChildren(doc, id, titles);
+                            if (ret != null)
+                            {
+                                break;
+                            }
                         }
                     }
                 }

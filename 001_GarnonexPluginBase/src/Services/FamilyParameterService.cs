@@ -1,6 +1,7 @@
 using Garnonex.Plugin.Base.Application.Logging;
 using Autodesk.Revit.DB;
 using System;
+using System.Globalization;
 using System.Linq;
 using Garnonex.Plugin.Base.Application.Settings;
 using elteTec.Common.Result;
@@ -62,7 +63,7 @@ namespace Garnonex.Plugin.Base.Services
             try
             {
                 // If the file could not be opened as a definition file, nothing is added and the
-                // method still reports success.
+                // method reports a failure.
                 if (definitionFile != null)
                 {
                     var definitionGroup = definitionFile.Groups[propertySet];
@@ -103,6 +104,10 @@ namespace Garnonex.Plugin.Base.Services
                     }
                    
                 }
+                else
+                {
+                    return Result.OperationFailure("Could not open shared parameter file", null);
+                }
             }
             finally
             {
@@ -132,18 +137,24 @@ namespace Garnonex.Plugin.Base.Services
                 {
                     case StorageType.Double:
                         double dValue = 0;
-                        // Unparseable text is written as 0 rather than rejected. For example,
-                        // "abc" sets 0.0. Parsing uses the current culture's number format.
-                        double.TryParse(paramInfo.Value, out dValue);
+                        // Text that is not a number, for example "abc", is rejected. Parsing uses
+                        // the invariant number format, so "2.5" reads the same in every culture.
+                        if (!double.TryParse(paramInfo.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out dValue))
+                        {
+                            return Result.OperationFailure($"{paramInfo.Value} is not a number", null);
+                        }
                         doc.FamilyManager.Set(p, dValue);
                         break;
                     case StorageType.ElementId:
                         // Unlike the numeric cases, this throws on text that is not an integer.
-                        doc.FamilyManager.Set(p, new ElementId(Convert.ToInt32(paramInfo.Value)));
+                        doc.FamilyManager.Set(p, new ElementId(Convert.ToInt64(paramInfo.Value)));
                         break;
                     case StorageType.Integer:
                         int iValue = 0;
-                        int.TryParse(paramInfo.Value, out iValue);
+                        if (!int.TryParse(paramInfo.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out iValue))
+                        {
+                            return Result.OperationFailure($"{paramInfo.Value} is not a whole number", null);
+                        }
                         doc.FamilyManager.Set(p, iValue);
                         break;
                     case StorageType.String:

@@ -227,7 +227,7 @@ namespace Garnonex.Plugin.Base.Services
                             // Unlike the integer and double cases this conversion throws on text
                             // that is not a number, which sends control to the catch and returns
                             // false.
-                            parm.Set(new ElementId(Convert.ToInt32(parameterInfo.Value)));
+                            parm.Set(new ElementId(Convert.ToInt64(parameterInfo.Value)));
                             break;
                         case StorageType.Double:
                             // Text that does not parse is written as 0.0.
@@ -405,8 +405,8 @@ namespace Garnonex.Plugin.Base.Services
         }
 
         /// <summary>
-        /// Returns false, without throwing, on any failure. If the type element cannot be found the
-        /// method returns before rolling back, so a transaction it started is left open.
+        /// Returns false, without throwing, on any failure. A transaction it started is rolled back
+        /// on failure, including when the type element cannot be found.
         /// </summary>
         protected virtual bool AddParameter(Document doc, Element elem, ParameterInfo paramInfo, bool bHandelTransaction = true, bool bSuppressError = false)
         {
@@ -427,6 +427,10 @@ namespace Garnonex.Plugin.Base.Services
                 Element typeElem = GetTypeParameters(elem, paramInfo.BindType);
                 if (typeElem == null)
                 {
+                    if (bHandelTransaction)
+                    {
+                        transaction.RollBack();
+                    }
                     return false;
                 }
 
@@ -489,10 +493,10 @@ namespace Garnonex.Plugin.Base.Services
             DefinitionFile definitionFile = _revitDefinitionInterface.SetDefinitionFilepath(document.Application, sharedParamFileLocation);
             Definition definition = GetDefinition(definitionFile, paramInfo.Name);
 
-            // If the definition is not found this returns before the previous file path is
-            // restored, so the given file stays active.
+            // If the definition is not found the previous file path is restored before returning.
             if (definition == null)
             {
+                _revitDefinitionInterface.SetDefinitionFilepath(document.Application, projectFilePath);
                 _logger.LogError("Failed to get external definition for " + paramInfo.Name);
                 return Result.OperationFailure("Could not find external definition for " + paramInfo.Name, exception: null);
             }
@@ -756,23 +760,29 @@ namespace Garnonex.Plugin.Base.Services
 
         /// <summary>
         /// Removes and re-adds the parameter so it comes from the installed shared parameter file.
-        /// Family instances are handled by editing and reloading their family; other elements are
-        /// rebound in the project. Returns false on any exception.
+        /// Family instances are handled by editing and reloading their family, which is closed
+        /// afterwards; other elements are rebound in the project. Returns false when the parameter
+        /// can't be re-added, or on any exception.
         /// </summary>
         private bool FixParameter(Document doc, Element elem, ParameterInfo parameterInfo)
         {
             Transaction transaction = null;
+            Document famdoc = null;
             try
             {
                 if (elem is FamilyInstance)
                 {
-                    var famdoc = doc.EditFamily(((FamilyInstance)elem).Symbol.Family);
+                    famdoc = doc.EditFamily(((FamilyInstance)elem).Symbol.Family);
                     transaction = new Transaction(famdoc);
 
                     transaction.Start("RemoveParam");
 
-                    _familyParameterService.RemoveParameter(doc, parameterInfo.Name);
-                    _familyParameterService.AddParameter(doc, parameterInfo, _settings.InstalledSharedParameterFile);
+                    _familyParameterService.RemoveParameter(famdoc, parameterInfo.Name);
+                    if (_familyParameterService.AddParameter(famdoc, parameterInfo, _settings.InstalledSharedParameterFile).IsFailed)
+                    {
+                        transaction.RollBack();
+                        return false;
+                    }
 
                     transaction.Commit();
 
@@ -785,8 +795,13 @@ namespace Garnonex.Plugin.Base.Services
                     transaction = new Transaction(doc);
                     transaction.Start("RemoveParam");
                     RemoveParameter(doc, elem, parameterInfo, false);
-                    // Errors from this AddParameter are not shown, and its result is not checked.
-                    AddParameter(doc, elem, parameterInfo, false, true);
+                    // Errors from this AddParameter are not shown; if it fails the removal is rolled
+                    // back.
+                    if (!AddParameter(doc, elem, parameterInfo, false, true))
+                    {
+                        transaction.RollBack();
+                        return false;
+                    }
                     transaction.Commit();
                 }
 
@@ -797,6 +812,10 @@ namespace Garnonex.Plugin.Base.Services
                 transaction?.RollBack();
                 transaction?.Dispose();
                 return false;
+            }
+            finally
+            {
+                famdoc?.Close(false);
             }
         }
 
@@ -823,7 +842,7 @@ namespace Garnonex.Plugin.Base.Services
         }
         /// <summary>
         /// Project information exists only in project documents, so family documents return false.
-        /// Each add and set call runs in its own transaction.
+        /// Each add and set call runs in its own transaction, and false is returned if any fails.
         /// </summary>
         public bool SetProjectInfo(Document doc, string projectId, string projectName)
         {
@@ -839,11 +858,15 @@ namespace Garnonex.Plugin.Base.Services
 
             try
             {
-                AddParameter(doc, projInfo, accountId);
-                AddParameter(doc, projInfo, accountName);
+                bool stored = AddParameter(doc, projInfo, accountId);
+                stored &= AddParameter(doc, projInfo, accountName);
 
-                SetParameter(doc, projInfo, accountId);
-                SetParameter(doc, projInfo, accountName);
+                stored &= SetParameter(doc, projInfo, accountId);
+                stored &= SetParameter(doc, projInfo, accountName);
+                if (!stored)
+                {
+                    return false;
+                }
             }
             catch (System.Exception e)
             {

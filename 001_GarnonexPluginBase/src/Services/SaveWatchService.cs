@@ -12,8 +12,8 @@ namespace Garnonex.Plugin.Base.Services
     public class SaveWatchService : ISaveWatchService
     {
         /// <summary>
-        /// Raised for a save, a save-as and a sync with central alike; the handler gets only the
-        /// document.
+        /// Raised for a save, a save-as and a sync with central alike, once it has succeeded; the
+        /// handler gets only the document.
         /// </summary>
         public event ProjectSaved ProjectSavedDelegate;
         /// <summary>
@@ -30,24 +30,27 @@ namespace Garnonex.Plugin.Base.Services
 
         private void ControlledApplication_DocumentSynchronizedWithCentral(object sender, DocumentSynchronizedWithCentralEventArgs e)
         {
-            DocumentSaved(e.Document);
+            if (e.Status == RevitAPIEventStatus.Succeeded)
+                DocumentSaved(e.Document);
 
         }
 
         private void ControlledApplication_DocumentSavedAs(object sender, DocumentSavedAsEventArgs e)
         {
-            DocumentSaved(e.Document);
+            if (e.Status == RevitAPIEventStatus.Succeeded)
+                DocumentSaved(e.Document);
         }
 
         private void ControlledApplication_DocumentSaved(object sender, DocumentSavedEventArgs e)
         {
-            DocumentSaved(e.Document);
+            if (e.Status == RevitAPIEventStatus.Succeeded)
+                DocumentSaved(e.Document);
         }
 
         private void DocumentSaved(Document revitDocument)
         {
-            // Throws NullReferenceException if no subscriber is attached when Revit saves.
-            ProjectSavedDelegate.Invoke(revitDocument);
+            // Nothing is raised when no subscriber is attached.
+            ProjectSavedDelegate?.Invoke(revitDocument);
         }
     }
 }

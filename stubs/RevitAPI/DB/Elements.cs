@@ -67,6 +67,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId GetTypeId() => TypeId;
 
+        internal List<Parameter> OwnParameters => _ownParameters;
+
         /// <summary>The element's own parameters, then the shared parameters bound to its category.</summary>
         public IList<Parameter> Parameters
         {

@@ -172,6 +172,7 @@ namespace Autodesk.Revit.DB
         }
 
         internal void Store(object value) => _value = value;
+        internal object Value => _value;
 
         private bool Write(StorageType storageType, object value)
         {

@@ -45,6 +45,9 @@ namespace Garnonex.Plugin.Base.Application.Helpers
                     }
                     catch (Exception)
                     {
+                        // A failed extraction is handled as in the outer catch: logged, archive
+                        // removed, nothing listed.
+                        throw;
                     }
                 }
                 else

@@ -67,7 +67,8 @@ public abstract class BasePanelBuilder
     }
 
     /// <summary>
-    /// Pulldown children get only a small image; their large image is always cleared.
+    /// Pulldown children get only a large image, which is what Revit shows in a pulldown's list;
+    /// their small image is always cleared.
     /// </summary>
     protected PushButton AddButtonToPullDown(PulldownButton parent, PushButtonData buttonData, string tooltip = "", string image = "")
     {
