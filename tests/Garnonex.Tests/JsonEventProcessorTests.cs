@@ -60,6 +60,11 @@ namespace Garnonex.Tests
                 Assert.Equal("Basic Wall : Generic 200", (string)model["model_name"]);
                 Assert.Equal(new[] { "Concrete", "Brick" }, model["materials"].Select(m => (string)m["name"]));
             }
+
+            var level = new Element(Model.Doc, "Level 1");
+            Model.UiApp.ActiveUIDocument.Selection.SetElementIds(new[] { level.Id });
+            foreach (var request in new[] { "GetSpecificationsSectionsModel", "GetSpecificationsProductTypeModel" })
+                Assert.Equal("ElementNotSelected", (string)_panel.Send(request, new { project_id = "P1", specification_id = "SP1" })["event_name"]);
         }
 
         [Fact]
@@ -111,11 +116,12 @@ namespace Garnonex.Tests
         {
             _panel.AssociateSpecification();
             _panel.AssociateSection(WallTypeId);
-            object Section(string title) => new
+            Model.WallType.AddParameter(new Definition("FireRating"), "60");
+            object Section(string title, object properties = null) => new
             {
                 id = "S1", name = title, code = "W1",
                 schedules = new { a = new { id = "SC1", title = "Finishes" } },
-                associated_models = new[] { new { guid = _panel.Guid, models = new[] { new { model_id = WallTypeId, association_type = "element", properties = new { } } } } },
+                associated_models = new[] { new { guid = _panel.Guid, models = new[] { new { model_id = WallTypeId, association_type = "element", properties = properties ?? new { } } } } },
             };
 
             var report = _panel.Send("GetModel", new { project_id = "P1", specification_id = "SP1", sections = new[] { Section("Walls") } })["payload"];
@@ -127,6 +133,9 @@ namespace Garnonex.Tests
             var issue = report["elements"]["issues"].Single();
             Assert.Equal("Parameters don't match", (string)issue["reason"]);
             Assert.Equal(WallTypeId, (string)issue["model_id"]);
+
+            report = _panel.Send("GetModel", new { project_id = "P1", specification_id = "SP1", sections = new[] { Section("Walls", new { FireRating = "90" }) } })["payload"];
+            Assert.Equal("Details are changed", (string)report["elements"]["issues"].Single()["reason"]);
 
             Assert.Null(_panel.Send("GetModel", new { project_id = "P2", specification_id = "SP1" }));
         }

@@ -98,7 +98,7 @@ namespace Garnonex.Tests
             var access = new RevitAccess(model.UiApp);
             var state = new AssociationState(access, panel.Parameters) { section_id = "S1", product_type_id = "PT1" };
             Assert.Equal("product_type", state.association_type);
-            Assert.Equal("S1", state.association_id);
+            Assert.Equal("PT1", state.association_id);
 
             state.Set(new[] { model.WallType.Id });
             new AssociationState(access, panel.Parameters) { section_id = "S2" }.Set(new[] { model.WallType.Id });

@@ -37,13 +37,13 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
                 JToken t = JToken.Load(reader);
-                if (reader.TokenType == JsonToken.StartArray)
+                if (t.Type == JTokenType.Array)
                 {
                     List<dynamic> list = t.ToObject<List<dynamic>>();
                     var dictionary = new Dictionary<string, string>();
                     return dictionary;
                 }
-                else if (reader.TokenType == JsonToken.StartObject)
+                else if (t.Type == JTokenType.Object)
                     return t.ToObject<Dictionary<string, string>>();
                 // Tokens that are neither arrays nor objects, such as null or scalars, give an
                 // empty dictionary instead of failing.

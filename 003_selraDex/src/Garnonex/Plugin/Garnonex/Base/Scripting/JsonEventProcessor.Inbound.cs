@@ -238,9 +238,16 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
             var revitSelectedId = elementIds.First();
             var selectedElement = doc.GetElement(revitSelectedId);
             // A selected element with no type gives InvalidElementId, and then doc.GetElement
-            // returns null and the extension calls below would fail.
+            // returns null, which is answered as no element selected.
             var elementTypeId = selectedElement.GetTypeId();
             var type = doc.GetElement(elementTypeId);
+            if (type == null)
+            {
+                return new In_ElementNotSelected()
+                {
+                    message = "The selected element has no type.",
+                };
+            }
 
             return new In_GetSectionsModel()
             {
@@ -434,6 +441,13 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
             var selectedElement = doc.GetElement(revitSelectedId);
             var elementTypeId = selectedElement.GetTypeId();
             var type = doc.GetElement(elementTypeId);
+            if (type == null)
+            {
+                return new In_ElementNotSelected()
+                {
+                    message = "The selected element has no type.",
+                };
+            }
 
             return new In_GetProductTypeModel()
             {

@@ -201,16 +201,15 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
             }
         }
         /// <summary>
-        /// The order is the reverse of association_type: a section id wins here, so with both set
-        /// the type reads "product_type" while the id is the section id.
+        /// The same order as association_type: with both set the id is the product type id.
         /// </summary>
         public string association_id
         {
             get {
-                if (!string.IsNullOrEmpty(this.section_id))
-                    return this.section_id;
                 if (!string.IsNullOrEmpty(this.product_type_id))
                     return this.product_type_id;
+                if (!string.IsNullOrEmpty(this.section_id))
+                    return this.section_id;
                 return "";
             }
         }

@@ -166,9 +166,8 @@ namespace selraDex.Plugin.Garnonex.Base.Service
         
         private void ScriptingObject_SelectInstancesOfType(string typeReference)
         {
-            // Convert.ToInt32 throws for text that is not numeric or that exceeds the Int32 range,
-            // although the service accepts a long id.
-            var intValue = Convert.ToInt32(typeReference);
+            // Convert.ToInt64 throws for text that is not numeric; ids take the whole long range.
+            var intValue = Convert.ToInt64(typeReference);
             _revitDocumentService.SelectInstanceOfType(intValue);
         }
         
