@@ -111,9 +111,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             ServiceProvider serviceProvider2 = PluginInitialiser.ServiceProvider;
 
             IInteractionStatLogger statlogger = serviceProvider2.GetService<IInteractionStatLogger>();
-            // The same event name is used by ToggleGarnonexPanelCommand, so the usage stats do not
-            // tell the two commands apart.
-            statlogger.LogEvent(InteractionEvent.CreateRibbonItem("GarnonexSpec"));
+            statlogger.LogEvent(InteractionEvent.CreateRibbonItem("Load GarnonexSpec Tags"));
             return Result.Succeeded;
         }
     }

@@ -80,6 +80,9 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             {
 
                 ServiceProvider?.GetService<ILogger>()?.LogError("Error in initialiser\r\n" + e.ToString());
+                // On the first start there is no provider to log with yet, so the start fails with
+                // the cause, which Revit reports, instead of going on without the services.
+                throw;
             }
         }
 

@@ -16,6 +16,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             ServiceProvider serviceProvider = PluginInitialiser.ServiceProvider;
 
             IVersioningService versioningService = serviceProvider.GetService<IVersioningService>();
+            Result result = Result.Succeeded;
             try
             {
                 // Open the website using the default web browser
@@ -31,14 +32,16 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             }
             catch (Exception ex)
             {
-                // The failure is only written to the console; the command still logs the event and
-                // returns Succeeded.
+                // The command still logs the event, then fails with the message, which Revit shows
+                // to the user.
                 Console.WriteLine("An error occurred: " + ex.Message);
+                message = "An error occurred: " + ex.Message;
+                result = Result.Failed;
             }
 
             IInteractionStatLogger statlogger = serviceProvider.GetService<IInteractionStatLogger>();
             statlogger.LogEvent(InteractionEvent.CreateRibbonItem("Update"));
-            return Result.Succeeded;
+            return result;
         }
     }
 }
