@@ -133,13 +133,13 @@ namespace elteTec.Common.Result
 
 		public void AddOperationError(IOperationError operationError)
 		{
-			// Status becomes Failed even when the list passed in is empty.
 			Status = ResultStatus.Failed;
 			OperationErrors.Add(operationError);
 		}
 
 		public void AddOperationErrors(IEnumerable<IOperationError> operationErrors)
 		{
+			// Status becomes Failed even when the list passed in is empty.
 			Status = ResultStatus.Failed;
 			OperationErrors.AddRange(operationErrors);
 		}
