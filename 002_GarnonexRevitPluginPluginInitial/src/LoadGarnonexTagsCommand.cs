@@ -37,7 +37,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             // dialog opens.
             if (doc.IsFamilyDocument)
             {
-                errorDailogService.ShowError(MessageTypeEnum.LoadTagsError2, "", "");
+                errorDailogService.ShowError(MessageTypeEnum.LoadTagsNoTagsInFamily, "", "");
 
                 return Result.Cancelled;
             }
@@ -47,7 +47,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             // dialog pointing at a folder that does not exist.
             if (!Directory.Exists(tagfolderPath))
             {
-                errorDailogService.ShowError(MessageTypeEnum.LoadTagsError3, tagfolderPath, "");
+                errorDailogService.ShowError(MessageTypeEnum.LoadTagsNoFolder, tagfolderPath, "");
                 return Result.Cancelled;
             }
 
@@ -76,7 +76,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
                         // Filled through the out argument with messages gathered across all the
                         // selected files.
                         string allErrors = "";
-                        if (familyService.LoadFamiliesIntoModelInteractice(errorDailogService, uiDoc, importFiles, out allErrors))
+                        if (familyService.LoadFamiliesIntoModelInteractive(errorDailogService, uiDoc, importFiles, out allErrors))
                         {
                             // A true result can still carry per-file messages; those are shown as
                             // information instead of an error.
@@ -87,7 +87,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
                         }
                         else
                         {
-                            errorDailogService.ShowError(MessageTypeEnum.LoadTagsError1, allErrors, "");
+                            errorDailogService.ShowError(MessageTypeEnum.LoadTags, allErrors, "");
                         }
                         // Both outcomes commit, so families that loaded before a reported failure
                         // stay in the model.
@@ -97,7 +97,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
                     {
                         // Only an exception undoes the whole batch.
                         t.RollBack();
-                        errorDailogService.ShowError(MessageTypeEnum.LoadTagsError4, "", "");
+                        errorDailogService.ShowError(MessageTypeEnum.LoadTagsImport, "", "");
                     }
                 }
             }

@@ -8,12 +8,12 @@ namespace Garnonex.Plugin.Base
     /// </summary>
     public class ParameterInfo
     {
-        public ParameterInfo(string name, string value, string bindType, string properitySet, ForgeTypeId specType, ForgeTypeId builtInParameterGroup)
+        public ParameterInfo(string name, string value, string bindType, string propertySet, ForgeTypeId specType, ForgeTypeId builtInParameterGroup)
         {
             Name = name;
             Value = value;
             BindType = bindType;
-            ProperitySet = properitySet;
+            PropertySet = propertySet;
             SpecType = specType;
             BuiltInParameterGroup = builtInParameterGroup;
         }
@@ -24,7 +24,7 @@ namespace Garnonex.Plugin.Base
 
         public string BindType { get; }
 
-        public string ProperitySet { get; }
+        public string PropertySet { get; }
 
         public ForgeTypeId SpecType { get; }
 

@@ -17,8 +17,8 @@ namespace Garnonex.Tests
             var service = model.ElementService();
             var query = new Dictionary<string, string> { ["GarnonexSpecSectionID"] = "S1", ["GarnonexSpecProductTypeID"] = "P1" };
 
-            var types = service.GetTypeElementsMathingAnyParameterValue(model.Doc, query);
-            var materials = service.GetMaterialsMathingAnyParameterValue(model.Doc, query);
+            var types = service.GetTypeElementsMatchingAnyParameterValue(model.Doc, query);
+            var materials = service.GetMaterialsMatchingAnyParameterValue(model.Doc, query);
 
             Assert.Equal(new[] { model.WallType.Id, model.DoorType.Id }, types.Select(t => t.Id).OrderBy(i => i.Value));
             Assert.Equal(new[] { model.Brick.Id }, materials.Select(m => m.Id));

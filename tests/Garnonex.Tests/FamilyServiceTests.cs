@@ -17,7 +17,7 @@ namespace Garnonex.Tests
         {
             using var transaction = new Transaction(_model.Doc, "Load");
             transaction.Start();
-            new FamilyService().LoadFamiliesIntoModelInteractice(new ErrorDailogService(), _model.UiApp.ActiveUIDocument, files, out string names);
+            new FamilyService().LoadFamiliesIntoModelInteractive(new ErrorDailogService(), _model.UiApp.ActiveUIDocument, files, out string names);
             transaction.Commit();
             return new[] { names };
         }

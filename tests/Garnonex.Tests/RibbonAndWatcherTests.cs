@@ -98,7 +98,7 @@ namespace Garnonex.Tests
             selection.SetElementIds(new[] { model.Wall.Id });
             app.RaiseIdling(model.UiApp);
             app.RaiseIdling(model.UiApp);
-            service.SupressNextEvent();
+            service.SuppressNextEvent();
             selection.SetElementIds(new[] { model.Door.Id });
             app.RaiseIdling(model.UiApp);
             selection.SetElementIds(new ElementId[0]);

@@ -23,11 +23,11 @@ namespace Garnonex.Plugin.Base.Interfaces
         /// Dictionary keys are parameter names and values are the wanted values. An element matches
         /// when any one pair matches.
         /// </summary>
-        IList<Element> GetTypeElementsMathingAnyParameterValue(
+        IList<Element> GetTypeElementsMatchingAnyParameterValue(
             Document doc,
             Dictionary<string, string> paramName2Value);
 
-        IList<Element> GetMaterialsMathingAnyParameterValue(Document doc, Dictionary<string, string> paramName2Value);
+        IList<Element> GetMaterialsMatchingAnyParameterValue(Document doc, Dictionary<string, string> paramName2Value);
 
         string GetFamilyName(Element item);
 

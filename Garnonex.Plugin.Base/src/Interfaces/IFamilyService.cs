@@ -34,8 +34,8 @@ namespace Garnonex.Plugin.Base.Interfaces
         bool LoadFamiliesIntoModel(UIDocument uiDoc, string[] selectedFiles, out string errorMessage);
 
         /// <summary>
-        /// Same as LoadFamiliesIntoModel, but can show messages to the user through dlgDervice.
+        /// Same as LoadFamiliesIntoModel, but can show messages to the user through dialogService.
         /// </summary>
-        bool LoadFamiliesIntoModelInteractice(IErrorDailogService dlgDervice, UIDocument uiDoc, string[] selectedFiles, out string errorMessage);
+        bool LoadFamiliesIntoModelInteractive(IErrorDailogService dialogService, UIDocument uiDoc, string[] selectedFiles, out string errorMessage);
     }
 }

@@ -12,14 +12,14 @@ namespace Garnonex.Plugin.Base.Interfaces
     public interface IParametersService
     {
         /// <summary>
-        /// With bHandelTransaction false the caller must already have a transaction open.
+        /// With bHandleTransaction false the caller must already have a transaction open.
         /// bSuppressError stops errors from being shown to the user.
         /// </summary>
         bool SetParameter(
             Document doc,
             Element elem,
             ParameterInfo parameterInfo,
-            bool bHandelTransaction = true,
+            bool bHandleTransaction = true,
             bool bSuppressError = false);
 
         /// <summary>
@@ -45,10 +45,10 @@ namespace Garnonex.Plugin.Base.Interfaces
         void GetParametersValues(Document doc, Element elem, Dictionary<string, string> paramName2Value);
 
         /// <summary>
-        /// addMaterialSufix is on by default, so callers that want the bare name must pass false.
+        /// addMaterialSuffix is on by default, so callers that want the bare name must pass false.
         /// </summary>
         ParameterInfo GetParameterInfo(string name, string value, string bindType,
-            bool addMaterialSufix = true);
+            bool addMaterialSuffix = true);
 
         Parameter GetParameter(Element element, string paramName, string bindType);
 

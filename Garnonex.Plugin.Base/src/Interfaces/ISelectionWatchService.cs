@@ -17,6 +17,6 @@ namespace Garnonex.Plugin.Base.Interfaces
         /// <summary>
         /// Lets a change made by the plugin itself skip one notification.
         /// </summary>
-        void SupressNextEvent();
+        void SuppressNextEvent();
     }
 }

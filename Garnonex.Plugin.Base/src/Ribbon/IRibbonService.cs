@@ -6,9 +6,9 @@ namespace Garnonex.Plugin.Base.Ribbon
     public interface IRibbonService
     {
         /// <summary>
-        /// Call once at startup; assembelyPath locates the assembly that holds the button commands.
+        /// Call once at startup; assemblyPath locates the assembly that holds the button commands.
         /// </summary>
-        void InitialiseQuavovexRibbon(UIControlledApplication application, string assembelyPath);
+        void InitialiseQuavovexRibbon(UIControlledApplication application, string assemblyPath);
 
         void SetSpecificationFeaturesMode(SpecificationFeaturesModeEnum mode);
     }

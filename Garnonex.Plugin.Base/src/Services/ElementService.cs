@@ -120,7 +120,7 @@ namespace Garnonex.Plugin.Base.Services
         /// An element type is returned when any one pair matches, so the dictionary entries act as
         /// OR conditions; an empty dictionary returns nothing.
         /// </summary>
-        public virtual IList<Autodesk.Revit.DB.Element> GetTypeElementsMathingAnyParameterValue(Autodesk.Revit.DB.Document doc,
+        public virtual IList<Autodesk.Revit.DB.Element> GetTypeElementsMatchingAnyParameterValue(Autodesk.Revit.DB.Document doc,
             Dictionary<string, string> paramName2Value)
         {
             var ret = new List<Autodesk.Revit.DB.Element>();
@@ -158,7 +158,7 @@ namespace Garnonex.Plugin.Base.Services
         /// Same rule as the type search, but material parameters carry the "_mtrl" suffix; for
         /// example, key "Code" is read from "Code_mtrl".
         /// </summary>
-        public virtual IList<Autodesk.Revit.DB.Element> GetMaterialsMathingAnyParameterValue(Autodesk.Revit.DB.Document doc,
+        public virtual IList<Autodesk.Revit.DB.Element> GetMaterialsMatchingAnyParameterValue(Autodesk.Revit.DB.Document doc,
             Dictionary<string, string> paramName2Value)
         {
             var ret = new List<Autodesk.Revit.DB.Element>();
@@ -275,14 +275,14 @@ namespace Garnonex.Plugin.Base.Services
                     var allDocs = GetLinkedDocuments(doc);
                     List<string> titles = new List<string>();
                     
-                    foreach (var linkdDoc in allDocs)
+                    foreach (var linkedDoc in allDocs)
                     {
-                        material = linkdDoc.GetElement(matId);   
+                        material = linkedDoc.GetElement(matId);   
                         if (material != null)
                         {
                             break;
                         }
-                        material = RecurseThroughChildren(linkdDoc, matId, titles);
+                        material = RecurseThroughChildren(linkedDoc, matId, titles);
                         if (material != null)
                         {
                             break;

@@ -52,11 +52,11 @@ namespace Garnonex.Plugin.Base.Services
         public Result AddParameter(Document doc, ParameterInfo parameterInfo, string parameterFile)
         {
 
-            var propertySet = parameterInfo.ProperitySet;
+            var propertySet = parameterInfo.PropertySet;
             var definition = doc.FamilyManager.get_Parameter(parameterInfo.Name);
             
             // Captured before the switch so the finally block can restore the user's own file.
-            var orginalSharedFile = _sharedParameterService.GetDefinitionFilepath(doc.Application);
+            var originalSharedFile = _sharedParameterService.GetDefinitionFilepath(doc.Application);
             
             var definitionFile = _sharedParameterService.SetDefinitionFilepath(doc.Application, parameterFile);
 
@@ -112,7 +112,7 @@ namespace Garnonex.Plugin.Base.Services
             finally
             {
                 //revert the sharedparameter file to be customer original file.
-                _sharedParameterService.SetDefinitionFilepath(doc.Application, orginalSharedFile);
+                _sharedParameterService.SetDefinitionFilepath(doc.Application, originalSharedFile);
             }
             return Result.Success();
 
@@ -124,7 +124,7 @@ namespace Garnonex.Plugin.Base.Services
         /// </summary>
         public virtual Result SetParameter(Document doc, ParameterInfo paramInfo)
         {
-            var propertySet = paramInfo.ProperitySet;
+            var propertySet = paramInfo.PropertySet;
             var props = paramInfo.BuiltInParameterGroup;
 
             if (doc.IsFamilyDocument)

@@ -115,7 +115,7 @@ namespace Garnonex.Plugin.Base.Services
         /// Interactive variant. FamilyLoadOptions records whether the family was already found
         /// (_found) and whether it was overwritten (_wasOverwritten).
         /// </summary>
-        public virtual bool LoadFamiliesIntoModelInteractice(IErrorDailogService dlgDervice, UIDocument uiDoc, string[] selectedFiles, out string loadResultStr)
+        public virtual bool LoadFamiliesIntoModelInteractive(IErrorDailogService dialogService, UIDocument uiDoc, string[] selectedFiles, out string loadResultStr)
         {
             loadResultStr = "";
             List<string> failedToLoad = new List<string>();
@@ -125,7 +125,7 @@ namespace Garnonex.Plugin.Base.Services
                 string famName = Path.GetFileNameWithoutExtension(file);
                 if (File.Exists(file))
                 {
-                    FamilyLoadOptions loadOptions = new FamilyLoadOptions(dlgDervice, famName) ;
+                    FamilyLoadOptions loadOptions = new FamilyLoadOptions(dialogService, famName) ;
                     Family loadedFamily = null;
 
                     // A false result with _found unset means the load did not go through the
@@ -136,7 +136,7 @@ namespace Garnonex.Plugin.Base.Services
                         // rather than treated as a failure.
                         if (FamilyExistsInDocument(uiDoc.Document, famName))
                         {
-                            dlgDervice.ShowInfo(MessageTypeEnum.LoadTagsTheSameExists, famName);
+                            dialogService.ShowInfo(MessageTypeEnum.LoadTagsTheSameExists, famName);
                         }
                         else
                         {

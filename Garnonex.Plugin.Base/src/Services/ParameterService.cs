@@ -39,14 +39,14 @@ namespace Garnonex.Plugin.Base.Services
 
         /// <summary>
         /// Instance-bound parameters get the "_mtrl" suffix once, so "Finish" becomes "Finish_mtrl"
-        /// and "Finish_mtrl" is left as it is. Type-bound names, or calls with addMaterialSufix
+        /// and "Finish_mtrl" is left as it is. Type-bound names, or calls with addMaterialSuffix
         /// false, keep the name as given.
         /// </summary>
-        public virtual ParameterInfo GetParameterInfo(string name, string value, string bindType, bool addMaterialSufix = true)
+        public virtual ParameterInfo GetParameterInfo(string name, string value, string bindType, bool addMaterialSuffix = true)
         {
             // The non-short-circuit & evaluates both sides; with bool operands the result matches
             // &&.
-            if (bindType == "Instance" & addMaterialSufix == true)
+            if (bindType == "Instance" & addMaterialSuffix == true)
             {
                 if (!name.EndsWith("_mtrl"))
                 {
@@ -143,31 +143,31 @@ namespace Garnonex.Plugin.Base.Services
         }
 
         /// <summary>
-        /// Returns false on failure instead of throwing. When bHandelTransaction is false the
+        /// Returns false on failure instead of throwing. When bHandleTransaction is false the
         /// caller must already have an open transaction, and a parameter that is not shared is then
         /// left unchanged.
         /// </summary>
-        public virtual bool SetParameter(Document doc, Element elem, ParameterInfo parameterInfo, bool bHandelTransaction = true, bool bSuppressError = false)
+        public virtual bool SetParameter(Document doc, Element elem, ParameterInfo parameterInfo, bool bHandleTransaction = true, bool bSuppressError = false)
         {
             // A missing parameter is bound first; if binding fails nothing is written and false is
             // returned.
             if (GetParameterObject(elem, parameterInfo.BindType, parameterInfo.Name) == null)
             {
-                if (!AddParameter(doc, elem, parameterInfo, bHandelTransaction, bSuppressError))
+                if (!AddParameter(doc, elem, parameterInfo, bHandleTransaction, bSuppressError))
                 {
                     return false;
                 }
             }
 
             Transaction transaction = null;
-            if (bHandelTransaction)
+            if (bHandleTransaction)
             {
                 transaction = new Transaction(doc, "Set parameter: " + parameterInfo.Name);
             }
 
             try
             {
-                if (bHandelTransaction)
+                if (bHandleTransaction)
                 {
                     transaction.Start("Set parameter: " + parameterInfo.Name);
                 }
@@ -178,7 +178,7 @@ namespace Garnonex.Plugin.Base.Services
                 {
                     // The open transaction is rolled back and disposed first, since the rebuild
                     // starts its own transaction on the same document.
-                    if (bHandelTransaction)
+                    if (bHandleTransaction)
                     {
                         transaction.RollBack();
                         transaction.Dispose();
@@ -241,14 +241,14 @@ namespace Garnonex.Plugin.Base.Services
                     }
                 }
 
-                if (bHandelTransaction)
+                if (bHandleTransaction)
                 {
                     transaction.Commit();
                 }
             }
             catch (System.Exception e)
             {
-                if (bHandelTransaction)
+                if (bHandleTransaction)
                 {
                     transaction.RollBack();
                 }
@@ -287,9 +287,9 @@ namespace Garnonex.Plugin.Base.Services
                     string paramName = kv.Key;
                     string value = kv.Value;
 
-                    ParameterInfo paramInfo = GetParameterInfo(paramName, value, bindType, addMaterialSufix: true);
+                    ParameterInfo paramInfo = GetParameterInfo(paramName, value, bindType, addMaterialSuffix: true);
 
-                    SetParameter(doc, elem, paramInfo, bHandelTransaction: false, bSuppressError: false);
+                    SetParameter(doc, elem, paramInfo, bHandleTransaction: false, bSuppressError: false);
                 }
                 transaction.Commit();
             }
@@ -316,7 +316,7 @@ namespace Garnonex.Plugin.Base.Services
                 {
                     string paramName = pair.Key; //pair.Value doesn't matter value will be empty
 
-                    ParameterInfo paramInfo = GetParameterInfo(name: paramName, value: "", bindType, addMaterialSufix: true);
+                    ParameterInfo paramInfo = GetParameterInfo(name: paramName, value: "", bindType, addMaterialSuffix: true);
 
                     ClearParameter(doc, elem, paramInfo, bHandleTransaction: false, bSuppressError: false);
 
@@ -353,7 +353,7 @@ namespace Garnonex.Plugin.Base.Services
                 {
                     string paramName = kv.Key;
 
-                    ParameterInfo paramInfo = GetParameterInfo(name: paramName, value: "", bindType, addMaterialSufix: true);
+                    ParameterInfo paramInfo = GetParameterInfo(name: paramName, value: "", bindType, addMaterialSuffix: true);
 
                     Parameter parameter = GetParameter(element: elem, paramInfo.Name, paramInfo.BindType);
                     if (parameter != null && parameter.HasValue)
@@ -408,18 +408,18 @@ namespace Garnonex.Plugin.Base.Services
         /// Returns false, without throwing, on any failure. A transaction it started is rolled back
         /// on failure, including when the type element cannot be found.
         /// </summary>
-        protected virtual bool AddParameter(Document doc, Element elem, ParameterInfo paramInfo, bool bHandelTransaction = true, bool bSuppressError = false)
+        protected virtual bool AddParameter(Document doc, Element elem, ParameterInfo paramInfo, bool bHandleTransaction = true, bool bSuppressError = false)
         {
             bool bSuccess = false;
 
             Transaction transaction = null;
-            if (bHandelTransaction)
+            if (bHandleTransaction)
             {
                 transaction = new Transaction(doc, "Add a parameter: " + paramInfo.Name);
             }
             try
             {
-                if (bHandelTransaction)
+                if (bHandleTransaction)
                 {
                     transaction.Start();
                 }
@@ -427,7 +427,7 @@ namespace Garnonex.Plugin.Base.Services
                 Element typeElem = GetTypeParameters(elem, paramInfo.BindType);
                 if (typeElem == null)
                 {
-                    if (bHandelTransaction)
+                    if (bHandleTransaction)
                     {
                         transaction.RollBack();
                     }
@@ -437,7 +437,7 @@ namespace Garnonex.Plugin.Base.Services
                 Result result = BindParameterToCategory(typeElem.Document, category: typeElem.Category, paramInfo, _settings.InstalledSharedParameterFile);
                 if (result.IsSucceeded)
                 {
-                    if (bHandelTransaction)
+                    if (bHandleTransaction)
                     {
                         transaction.Commit();
                     }
@@ -445,7 +445,7 @@ namespace Garnonex.Plugin.Base.Services
                 }
                 else
                 {
-                    if (bHandelTransaction)
+                    if (bHandleTransaction)
                     {
                         transaction.RollBack();
                     }
@@ -453,7 +453,7 @@ namespace Garnonex.Plugin.Base.Services
             }
             catch (System.Exception e)
             {
-                if (bHandelTransaction)
+                if (bHandleTransaction)
                 {
                     transaction.RollBack();
                 }

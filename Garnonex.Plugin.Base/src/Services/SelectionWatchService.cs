@@ -17,7 +17,7 @@ namespace Garnonex.Plugin.Base.Services
         public event EventHandler<Autodesk.Revit.DB.Element> SelectionChanged;
         ElementId prevSelectedId = null;
         private readonly IElementService _elementService;
-        bool supressNextEvent = false;
+        bool suppressNextEvent = false;
         public SelectionWatchService(IElementService elementService)
         {
             _elementService = elementService;
@@ -58,9 +58,9 @@ namespace Garnonex.Plugin.Base.Services
 
                                      // A suppression is used up by the next real change, even when
                                      // that change comes from the user.
-                                     if (supressNextEvent == true)
+                                     if (suppressNextEvent == true)
                                      {
-                                         supressNextEvent = false;
+                                         suppressNextEvent = false;
                                      }
                                      else
                                      {
@@ -85,9 +85,9 @@ namespace Garnonex.Plugin.Base.Services
         /// <summary>
         /// Lets code that selects an element itself stop its own change from being reported.
         /// </summary>
-        public void SupressNextEvent()
+        public void SuppressNextEvent()
         {
-            supressNextEvent = true;
+            suppressNextEvent = true;
         }
     }
 }

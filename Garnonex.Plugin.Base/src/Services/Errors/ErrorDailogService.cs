@@ -218,7 +218,7 @@ namespace Garnonex.Plugin.Base.Services.Errors
                     }
                     break;
 
-                case MessageTypeEnum.LoadTagsError1:
+                case MessageTypeEnum.LoadTags:
                     {
                         dialog.Title = "Tag Loading Failed";
                         dialog.MainInstruction = "GarnonexSpec tags could not be loaded.";
@@ -226,7 +226,7 @@ namespace Garnonex.Plugin.Base.Services.Errors
                     }
                     break;
 
-                case MessageTypeEnum.LoadTagsError2:
+                case MessageTypeEnum.LoadTagsNoTagsInFamily:
                     {
                         dialog.Title = "Tag Loading Failed";
                         dialog.MainInstruction = $"This command cannot be run in a family document.";
@@ -234,7 +234,7 @@ namespace Garnonex.Plugin.Base.Services.Errors
                     }
                     break;
 
-                case MessageTypeEnum.LoadTagsError3:
+                case MessageTypeEnum.LoadTagsNoFolder:
                 {
                     dialog.Title = "Tag Loading Failed";
                     dialog.MainInstruction = $"Missing folder.";
@@ -242,7 +242,7 @@ namespace Garnonex.Plugin.Base.Services.Errors
                 }
                     break;
 
-                case MessageTypeEnum.LoadTagsError4:
+                case MessageTypeEnum.LoadTagsImport:
                 {
                     dialog.Title = "Tag Loading Failed";
                     dialog.MainInstruction = $"Error loading tags.";

@@ -1,8 +1,7 @@
 namespace Garnonex.Plugin.Base.Services.Errors
 {
     /// <summary>
-    /// Each member picks a message text. LoadTagsError1 to LoadTagsError4 are separate cases, told
-    /// apart only by their number.
+    /// Each member picks a message text.
     /// </summary>
     public enum MessageTypeEnum
     {
@@ -18,10 +17,10 @@ namespace Garnonex.Plugin.Base.Services.Errors
         NoObjectsToUpdate,
         CantBePlaced,
         CouldntAddBIMStandardProps,
-        LoadTagsError1,
-        LoadTagsError2,
-        LoadTagsError3,
-        LoadTagsError4,
+        LoadTags,
+        LoadTagsNoTagsInFamily,
+        LoadTagsNoFolder,
+        LoadTagsImport,
         LoadTagsSuccess,
         LoadTagsOverwrite,
         LoadTagsTheSameExists

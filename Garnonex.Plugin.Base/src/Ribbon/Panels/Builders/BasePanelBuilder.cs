@@ -97,7 +97,7 @@ public abstract class BasePanelBuilder
         return new PushButtonData(name.ToString(), title, _assemblyPath, command);
     }
 
-    protected void AddSeperator()
+    protected void AddSeparator()
     {
         _panel.AddSeparator();
     }

@@ -57,7 +57,7 @@ public class GarnonexSupportPanelBuilder : BasePanelBuilder, IGarnonexSupportPan
     public IGarnonexSupportPanelBuilder AddUpdateButton()
     {
         // AddSupportPullDownButton must run first. The same guard appears in About and Feedback,
-        // but not in AddSeperator.
+        // but not in AddSeparator.
         if (_supportPullDownButton == null) throw new InvalidOperationException();
 
         PushButtonData button = GetPushButtonData(QuavovexRibbonItem.UpdatePlugin, "A new version is available!", "Garnonex.RevitPlugin.PluginInitialiser.Update");
@@ -90,7 +90,7 @@ public class GarnonexSupportPanelBuilder : BasePanelBuilder, IGarnonexSupportPan
         return this;
     }
 
-    public IGarnonexSupportPanelBuilder AddSeperator()
+    public IGarnonexSupportPanelBuilder AddSeparator()
     {
         _supportPullDownButton.AddSeparator();
         return this;

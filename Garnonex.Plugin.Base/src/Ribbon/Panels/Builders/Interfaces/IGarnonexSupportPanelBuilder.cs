@@ -15,7 +15,7 @@ namespace Garnonex.Plugin.Base.Ribbon.Panels.Builders.Interfaces
         /// <summary>
         /// Splits the buttons added before it from those added after it.
         /// </summary>
-        IGarnonexSupportPanelBuilder AddSeperator();
+        IGarnonexSupportPanelBuilder AddSeparator();
 
         IGarnonexSupportPanelBuilder AddSupportPullDownButton();
 

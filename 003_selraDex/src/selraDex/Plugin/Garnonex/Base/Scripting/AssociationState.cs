@@ -131,7 +131,7 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
             // With no non-empty fields this map is empty; what the lookup returns then depends on
             // the element service.
             var param2Value = FillMapFromThis(false, false);
-            var elements = elementService.GetTypeElementsMathingAnyParameterValue(_ra.Doc, param2Value);
+            var elements = elementService.GetTypeElementsMatchingAnyParameterValue(_ra.Doc, param2Value);
 
             // A fresh state supplies the blank map, so this instance keeps its values while
             // matches are cleared.
@@ -150,7 +150,7 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
         public void ClearAllMaterials(IElementService elementService)
         {
             var param2Value = FillMapFromThis(false, false);
-            var elements = elementService.GetMaterialsMathingAnyParameterValue(_ra.Doc, param2Value);
+            var elements = elementService.GetMaterialsMatchingAnyParameterValue(_ra.Doc, param2Value);
 
             var param2Blank = new AssociationState(_ra, _parametersService)
                 .FillMapFromThis(true, true);
