@@ -47,8 +47,7 @@ public class RibbonService : IRibbonService
 
         // The field already starts as Activate, so this call returns early and never reaches the
         // panels; they keep the state they were built with.
-        SpecificationFeaturesModeEnum mode = SpecificationFeaturesModeEnum.Activate;
-        SetSpecificationFeaturesMode(mode);
+        SetSpecificationFeaturesMode(SpecificationFeaturesModeEnum.Activate);
     }
 
     public void SetSpecificationFeaturesMode(SpecificationFeaturesModeEnum mode)

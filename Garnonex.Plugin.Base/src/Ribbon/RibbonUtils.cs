@@ -42,10 +42,10 @@ public class RibbonUtils
                     // Bitmap resources are converted to PNG and Icon resources are saved as icons.
                     // Any other resource type leaves the stream empty, and EndInit will then throw
                     // and be logged.
-                    if (myResource is Bitmap)
-                        (myResource as Bitmap).Save(ms, ImageFormat.Png);
-                    else if (myResource is Icon)
-                        (myResource as Icon).Save(ms);
+                    if (myResource is Bitmap bitmap)
+                        bitmap.Save(ms, ImageFormat.Png);
+                    else if (myResource is Icon icon)
+                        icon.Save(ms);
 
                     ms.Seek(0, SeekOrigin.Begin);
 

@@ -227,7 +227,7 @@ namespace Garnonex.Plugin.Base.Services
             {
                 if (item is FamilyInstance)
                 {
-                    return ((Autodesk.Revit.DB.Element)((FamilyInstance)item).Symbol.Family).Name;
+                    return ((FamilyInstance)item).Symbol.Family.Name;
                 }
                 else if (item is HostObject)
                 {

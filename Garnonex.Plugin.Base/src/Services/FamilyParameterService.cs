@@ -53,8 +53,7 @@ namespace Garnonex.Plugin.Base.Services
         {
 
             var propertySet = parameterInfo.PropertySet;
-            var definition = doc.FamilyManager.get_Parameter(parameterInfo.Name);
-            
+
             // Captured before the switch so the finally block can restore the user's own file.
             var originalSharedFile = _sharedParameterService.GetDefinitionFilepath(doc.Application);
             
@@ -84,11 +83,7 @@ namespace Garnonex.Plugin.Base.Services
 
                     // Only the exact, case-sensitive text "Instance" makes an instance parameter;
                     // any other value, including null, gives a type parameter.
-                    bool isInstance = false;
-                    if (parameterInfo.BindType == "Instance")
-                    {
-                        isInstance = true;
-                    }
+                    bool isInstance = parameterInfo.BindType == "Instance";
 
                     // An existing parameter with the same name counts as success, so calling this
                     // twice adds the parameter only once.
@@ -124,16 +119,12 @@ namespace Garnonex.Plugin.Base.Services
         /// </summary>
         public virtual Result SetParameter(Document doc, ParameterInfo paramInfo)
         {
-            var propertySet = paramInfo.PropertySet;
-            var props = paramInfo.BuiltInParameterGroup;
-
             if (doc.IsFamilyDocument)
             {
                 // There is no null check here. If no parameter has this name, reading StorageType
                 // throws.
                 FamilyParameter p = doc.FamilyManager.get_Parameter(paramInfo.Name);
-                StorageType sType = p.StorageType;
-                switch (sType)
+                switch (p.StorageType)
                 {
                     case StorageType.Double:
                         double dValue = 0;
@@ -165,8 +156,7 @@ namespace Garnonex.Plugin.Base.Services
                     case StorageType.None:
                     default:
                         break;
-
-                };
+                }
 
                 return Result.Success();
             }

@@ -44,9 +44,7 @@ namespace Garnonex.Plugin.Base.Services
         /// </summary>
         public virtual ParameterInfo GetParameterInfo(string name, string value, string bindType, bool addMaterialSuffix = true)
         {
-            // The non-short-circuit & evaluates both sides; with bool operands the result matches
-            // &&.
-            if (bindType == "Instance" & addMaterialSuffix == true)
+            if (bindType == "Instance" && addMaterialSuffix)
             {
                 if (!name.EndsWith("_mtrl"))
                 {
@@ -511,12 +509,11 @@ namespace Garnonex.Plugin.Base.Services
             return Result.Success();
         }
 
-        protected virtual Result BindParameter(Document doc, CategorySet catSet, Definition def, ParameterInfo paramInfo, BindingMap ParameterBindings)
+        protected virtual Result BindParameter(Document doc, CategorySet catSet, Definition def, ParameterInfo paramInfo, BindingMap map)
         {
             bool success = false;
             try
             {
-                BindingMap map = ParameterBindings;
                 // A definition that is already bound has its existing binding extended with the
                 // new categories and re-inserted, so categories already bound are kept.
                 Binding binding = map[def];
@@ -526,22 +523,22 @@ namespace Garnonex.Plugin.Base.Services
 
                     if (paramInfo.BindType == "Type")
                     {
-                        binding = (Binding)(binding as TypeBinding);
+                        binding = binding as TypeBinding;
 
                         foreach (Category mycategory in catSet)
                         {
-                            ((TypeBinding)((Binding)binding)).Categories.Insert(mycategory);
+                            ((TypeBinding)binding).Categories.Insert(mycategory);
                         }
                     }
                     else
                     {
-                        binding = (Binding)(binding as InstanceBinding);
+                        binding = binding as InstanceBinding;
                         foreach (Category myCategory in catSet)
                         {
-                            ((InstanceBinding)((Binding)binding)).Categories.Insert(myCategory);
+                            ((InstanceBinding)binding).Categories.Insert(myCategory);
                         }
                     }
-                    success = map.ReInsert(def, (Binding)binding, paramInfo.BuiltInParameterGroup);
+                    success = map.ReInsert(def, binding, paramInfo.BuiltInParameterGroup);
                 }
                 // If the shared param doesn't exist...
                 else
@@ -601,15 +598,7 @@ namespace Garnonex.Plugin.Base.Services
 
         protected virtual Parameter GetParameterObject(Element elem, string bindType, string paramName)
         {
-            Parameter parm = GetParameter(elem, paramName, bindType);
-            if (parm != null)
-            {
-                return parm;
-            }
-            else
-            {
-                return null;
-            }
+            return GetParameter(elem, paramName, bindType);
         }
 
         public virtual Parameter GetParameter(Element element, string paramName, string bindType)
@@ -835,7 +824,7 @@ namespace Garnonex.Plugin.Base.Services
                 case StorageType.String:
                     return p.AsString();
                 case StorageType.None:
-                    return p.AsValueString().ToString();
+                    return p.AsValueString();
                 default:
                     return string.Empty;
             }

@@ -49,8 +49,6 @@ namespace Garnonex.Plugin.Base.Services
                              }
                              else
                              {
-                                 Autodesk.Revit.DB.ProjectInfo projectInfo = doc.ProjectInformation;
-
                                  if (prevSelectedId == null || curSelectedId != prevSelectedId)
                                  {
                                      // One element is selected.
@@ -58,7 +56,7 @@ namespace Garnonex.Plugin.Base.Services
 
                                      // A suppression is used up by the next real change, even when
                                      // that change comes from the user.
-                                     if (suppressNextEvent == true)
+                                     if (suppressNextEvent)
                                      {
                                          suppressNextEvent = false;
                                      }
@@ -68,7 +66,7 @@ namespace Garnonex.Plugin.Base.Services
                                          // Throws if there are no subscribers; the catch below
                                          // then resets the previous id, so the next idle tries
                                          // again.
-                                         this.SelectionChanged(this, element);
+                                         SelectionChanged(this, element);
                                      }
                                  }
 

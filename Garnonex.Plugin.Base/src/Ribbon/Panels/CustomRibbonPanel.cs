@@ -25,10 +25,10 @@ public abstract class CustomRibbonPanel : ICustomRibbonPanel
     {
         // The panel and item names must parse exactly as enum members; otherwise Enum.Parse throws
         // and construction fails. Duplicate item names make ToDictionary throw.
-        Key = (QuavovexRibbonPanel)Enum.Parse(typeof(QuavovexRibbonPanel), context.Panel.Name);
+        Key = Enum.Parse<QuavovexRibbonPanel>(context.Panel.Name);
         Panel = context.Panel;
         PanelItems = context.RibbonItems.ToDictionary(
-            ri => (QuavovexRibbonItem)Enum.Parse(typeof(QuavovexRibbonItem), ri.Name),
+            ri => Enum.Parse<QuavovexRibbonItem>(ri.Name),
             ri => ri);
     }
 
