@@ -11,7 +11,7 @@ namespace Garnonex.Plugin.Base.Interfaces
     public interface ISaveWatchService
     {
         /// <summary>
-        /// Used the raise and event when a project is saved.
+        /// Raised when a project is saved.
         /// </summary>
         event ProjectSaved ProjectSavedDelegate;
 

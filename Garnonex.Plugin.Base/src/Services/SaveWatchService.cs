@@ -7,7 +7,7 @@ using Document = Autodesk.Revit.DB.Document;
 namespace Garnonex.Plugin.Base.Services
 {
     /// <summary>
-    /// Thios services listens to the project save event
+    /// Listens to the project save events.
     /// </summary>
     public class SaveWatchService : ISaveWatchService
     {

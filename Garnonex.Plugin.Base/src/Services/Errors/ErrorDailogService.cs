@@ -5,7 +5,7 @@ using System;
 namespace Garnonex.Plugin.Base.Services.Errors
 {
     /// <summary>
-    /// This a service for identifying errors durning plugin runtion and showing the appropriate error message
+    /// Shows the message that fits each error, information or question met while the plugin runs.
     /// </summary>
     public class ErrorDailogService : IErrorDailogService
     {
@@ -98,14 +98,7 @@ namespace Garnonex.Plugin.Base.Services.Errors
 
             try
             {
-                if (yesNoDialog.Show() == TaskDialogResult.Yes)
-                {
-                    return true;
-                }
-                else
-                {
-                    return false;
-                }
+                return yesNoDialog.Show() == TaskDialogResult.Yes;
             }
             catch (Exception ex)
             {

@@ -1,10 +1,10 @@
 namespace Garnonex.Plugin.Base.UI.Forms
 {
+    /// <summary>
+    /// Outcome of a check shown in a form.
+    /// </summary>
     public enum TestStatus
     {
-        /// <summary>
-        /// Outcome of a check shown in a form.
-        /// </summary>
         Passed,
         Failed
     }
