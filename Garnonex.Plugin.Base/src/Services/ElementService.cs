@@ -30,7 +30,7 @@ namespace Garnonex.Plugin.Base.Services
         /// Returns null when the id is not in this document, so callers searching linked models
         /// have to test for null.
         /// </summary>
-        public virtual Autodesk.Revit.DB.Element GetElementById(Autodesk.Revit.DB.Document document, ElementId elementId)
+        public virtual Element GetElementById(Document document, ElementId elementId)
         {
             return document.GetElement(elementId);
         }
@@ -38,7 +38,7 @@ namespace Garnonex.Plugin.Base.Services
         /// <summary>
         /// Only the first selected element is returned; an empty selection gives null.
         /// </summary>
-        public Autodesk.Revit.DB.Element GetSelection(UIDocument uiDoc)
+        public Element GetSelection(UIDocument uiDoc)
         {
             var selectionIds = uiDoc.Selection.GetElementIds();
             if (selectionIds != null && selectionIds.Count > 0)
@@ -73,7 +73,7 @@ namespace Garnonex.Plugin.Base.Services
         /// Collects instances of T only, never element types, from the host document and any linked
         /// documents, in that order.
         /// </summary>
-        public virtual IList<T> GetFilteredElements<T>(Autodesk.Revit.DB.Document doc)
+        public virtual IList<T> GetFilteredElements<T>(Document doc)
         {
             var ret = new List<T>();
             var docs = GetAllDocuments(doc, _pluginSettings.ProccessLinkedDocuments);
@@ -95,7 +95,7 @@ namespace Garnonex.Plugin.Base.Services
         /// Keeps only elements of class T that can take the shared parameter "BIMObjectName",
         /// whether or not it holds a value.
         /// </summary>
-        public virtual IList<T> GetSourceElements<T>(Autodesk.Revit.DB.Document doc)
+        public virtual IList<T> GetSourceElements<T>(Document doc)
         {
             var ret = new List<T>();
             var docs = GetAllDocuments(doc, _pluginSettings.ProccessLinkedDocuments);
@@ -120,11 +120,11 @@ namespace Garnonex.Plugin.Base.Services
         /// An element type is returned when any one pair matches, so the dictionary entries act as
         /// OR conditions; an empty dictionary returns nothing.
         /// </summary>
-        public virtual IList<Autodesk.Revit.DB.Element> GetTypeElementsMatchingAnyParameterValue(Autodesk.Revit.DB.Document doc,
+        public virtual IList<Element> GetTypeElementsMatchingAnyParameterValue(Document doc,
             Dictionary<string, string> paramName2Value)
         {
-            var ret = new List<Autodesk.Revit.DB.Element>();
-            Func<Autodesk.Revit.DB.Element, bool> matching = (elem) =>
+            var ret = new List<Element>();
+            Func<Element, bool> matching = (elem) =>
             {
                 foreach (var kvp in paramName2Value)
                 {
@@ -158,11 +158,11 @@ namespace Garnonex.Plugin.Base.Services
         /// Same rule as the type search, but material parameters carry the "_mtrl" suffix; for
         /// example, key "Code" is read from "Code_mtrl".
         /// </summary>
-        public virtual IList<Autodesk.Revit.DB.Element> GetMaterialsMatchingAnyParameterValue(Autodesk.Revit.DB.Document doc,
+        public virtual IList<Element> GetMaterialsMatchingAnyParameterValue(Document doc,
             Dictionary<string, string> paramName2Value)
         {
-            var ret = new List<Autodesk.Revit.DB.Element>();
-            Func<Autodesk.Revit.DB.Element, bool> matching = (elem) =>
+            var ret = new List<Element>();
+            Func<Element, bool> matching = (elem) =>
             {
                 foreach (var kvp in paramName2Value)
                 {
@@ -192,7 +192,7 @@ namespace Garnonex.Plugin.Base.Services
         /// The result holds each type id once, because ids from the host and linked documents are
         /// gathered into a single set.
         /// </summary>
-        public virtual HashSet<ElementId> GetAllModelTypesIds(Autodesk.Revit.DB.Document doc)
+        public virtual HashSet<ElementId> GetAllModelTypesIds(Document doc)
         {
             var customElementTypeFilter = _userSettings.ElementTypeFilter;
             HashSet<ElementId> ret = new HashSet<ElementId>();
@@ -220,7 +220,7 @@ namespace Garnonex.Plugin.Base.Services
         /// Falls back to the element's own name when a family, symbol or category lookup throws,
         /// such as a null category.
         /// </summary>
-        public virtual string GetFamilyName(Autodesk.Revit.DB.Element item)
+        public virtual string GetFamilyName(Element item)
         {
             if (item == null) return "";
             try
@@ -254,7 +254,7 @@ namespace Garnonex.Plugin.Base.Services
         /// Gathers the element's own materials and, for host types, the materials of their
         /// compound-structure layers, with no duplicate ids.
         /// </summary>
-        public List<Material> GetMaterials(Autodesk.Revit.DB.Document doc, Autodesk.Revit.DB.Element parentElement)
+        public List<Material> GetMaterials(Document doc, Element parentElement)
         {
             var ret = new List<Material>();
             if (parentElement == null)
@@ -269,7 +269,7 @@ namespace Garnonex.Plugin.Base.Services
             {
                 // An id that is not in the host document is looked for in linked documents and
                 // then in their links.
-                Autodesk.Revit.DB.Element material = doc.GetElement(matId);
+                Element material = doc.GetElement(matId);
                 if (material == null)
                 {
                     var allDocs = GetLinkedDocuments(doc);
@@ -326,21 +326,21 @@ namespace Garnonex.Plugin.Base.Services
         /// <summary>
         /// A null material or element gives 0 instead of asking Revit.
         /// </summary>
-        public virtual double GetMaterialVolume(Autodesk.Revit.DB.Element eleInfo, Material mat)
+        public virtual double GetMaterialVolume(Element eleInfo, Material mat)
         {
             if (mat == null || eleInfo == null)
                 return 0;
             return eleInfo.GetMaterialVolume(mat.Id);
         }
 
-        public virtual double GetMaterialArea(Autodesk.Revit.DB.Element eleInfo, Material mat)
+        public virtual double GetMaterialArea(Element eleInfo, Material mat)
         {
             if (mat == null || eleInfo == null)
                 return 0;
             return eleInfo.GetMaterialArea(mat.Id, false);
         }
 
-        public virtual Parameter GetBuiltInParameter(Autodesk.Revit.DB.Element eleInfo, BuiltInParameter builtInParam)
+        public virtual Parameter GetBuiltInParameter(Element eleInfo, BuiltInParameter builtInParam)
         {
             return eleInfo.get_Parameter(builtInParam);
         }
@@ -349,10 +349,10 @@ namespace Garnonex.Plugin.Base.Services
         /// Searches link trees depth-first; titles records each document visited so shared or
         /// circular links are read only once.
         /// </summary>
-        private Autodesk.Revit.DB.Element RecurseThroughChildren(Autodesk.Revit.DB.Document parentDoc, ElementId id, List<string> titles)
+        private Element RecurseThroughChildren(Document parentDoc, ElementId id, List<string> titles)
         {
             var docs = GetLinkedDocuments(parentDoc);
-            Autodesk.Revit.DB.Element ret = null;
+            Element ret = null;
             if (docs != null)
             {
                 if (docs.Count() > 0)
@@ -380,9 +380,9 @@ namespace Garnonex.Plugin.Base.Services
             return ret;
         }
 
-        private List<Autodesk.Revit.DB.Document> GetAllDocuments(Autodesk.Revit.DB.Document rootDoc, bool getLinkedDocuments)
+        private List<Document> GetAllDocuments(Document rootDoc, bool getLinkedDocuments)
         {
-            var docs = new List<Autodesk.Revit.DB.Document>();
+            var docs = new List<Document>();
             docs.Add(rootDoc);
 
             if (getLinkedDocuments)
@@ -401,20 +401,20 @@ namespace Garnonex.Plugin.Base.Services
         /// Links are matched to open documents by comparing full path strings exactly, so a link
         /// that is not loaded is left out.
         /// </summary>
-        private IEnumerable<Autodesk.Revit.DB.Document> GetLinkedDocuments(Autodesk.Revit.DB.Document doc)
+        private IEnumerable<Document> GetLinkedDocuments(Document doc)
         {
             var linkRefs = GetLinkedFileReferences(doc);
             var linkedFileNames = linkRefs.Select(x => ModelPathUtils.ConvertModelPathToUserVisiblePath(x.GetAbsolutePath())).ToList();
             
-            return doc.Application.Documents.Cast<Autodesk.Revit.DB.Document>().Where(d => linkedFileNames.Any(fileName => d.PathName.Equals(fileName)));
+            return doc.Application.Documents.Cast<Document>().Where(d => linkedFileNames.Any(fileName => d.PathName.Equals(fileName)));
         }
-        private IEnumerable<ExternalFileReference> GetLinkedFileReferences(Autodesk.Revit.DB.Document doc)
+        private IEnumerable<ExternalFileReference> GetLinkedFileReferences(Document doc)
         {
             var collector = new FilteredElementCollector(doc);
             return collector.OfClass(typeof(RevitLinkType)).Select(x => x.GetExternalFileReference()).ToList();
         }
         
-        public List<FamilyInstance> GetFamilyInstancesForSymbol(Autodesk.Revit.DB.Document doc, FamilySymbol withSymbol)
+        public List<FamilyInstance> GetFamilyInstancesForSymbol(Document doc, FamilySymbol withSymbol)
         {
             var collector = new FilteredElementCollector(doc)
                 .WherePasses(new FamilyInstanceFilter(doc, withSymbol.Id))

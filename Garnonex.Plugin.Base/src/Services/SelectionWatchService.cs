@@ -14,7 +14,7 @@ namespace Garnonex.Plugin.Base.Services
     /// </summary>
     public class SelectionWatchService : ISelectionWatchService
     {
-        public event EventHandler<Autodesk.Revit.DB.Element> SelectionChanged;
+        public event EventHandler<Element> SelectionChanged;
         ElementId prevSelectedId = null;
         private readonly IElementService _elementService;
         bool suppressNextEvent = false;
@@ -37,7 +37,7 @@ namespace Garnonex.Plugin.Base.Services
                              // Get uiDocument from active uiapp document
                              UIDocument uiDoc = uiapp.ActiveUIDocument;
                              // Get document in the active uiapp document
-                             Autodesk.Revit.DB.Document doc = uiDoc.Document;
+                             Document doc = uiDoc.Document;
 
                              // We determine Selection change here.
                              ElementId curSelectedId = _elementService.GetSelectionIds(uiDoc);
@@ -62,7 +62,7 @@ namespace Garnonex.Plugin.Base.Services
                                      }
                                      else
                                      {
-                                         Autodesk.Revit.DB.Element element = _elementService.GetElementById(doc, curSelectedId);
+                                         Element element = _elementService.GetElementById(doc, curSelectedId);
                                          // Throws if there are no subscribers; the catch below
                                          // then resets the previous id, so the next idle tries
                                          // again.
