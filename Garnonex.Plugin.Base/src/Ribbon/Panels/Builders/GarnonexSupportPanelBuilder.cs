@@ -47,8 +47,8 @@ public class GarnonexSupportPanelBuilder : BasePanelBuilder, IGarnonexSupportPan
     public IGarnonexSupportPanelBuilder AddSupportPullDownButton()
     {
         string largeImage = _updateAvailable ? "SupportAlert.ico" : "Support.ico";
-        // The pulldown's internal name "Support" is not an QuavovexRibbonItem member, so wrapping the
-        // built panel would fail on Enum.Parse unless the enum defines it.
+        // The pulldown's internal name "Support" must stay a QuavovexRibbonItem member, or wrapping
+        // the built panel fails on Enum.Parse.
         PulldownButtonData button = new ("Support", "Support");
         _supportPullDownButton = AddButtonToRibbon<PulldownButton>(button, "Help and support for the GarnonexSpec Revit Plugin.", "", largeImage);
         return this;
