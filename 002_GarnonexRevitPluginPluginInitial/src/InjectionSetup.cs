@@ -16,7 +16,7 @@ using Garnonex.Plugin.Base.Application.Helpers.FileReader;
 using Garnonex.Plugin.Base.Panels.State;
 using Garnonex.Plugin.Base.Application.UserSettings;
 using Garnonex.Plugin.Chorus.Base.Service;
-using selraDex.Plugin.Garnonex.Base.Contollers;
+using selraDex.Plugin.Garnonex.Base.Controllers;
 using selraDex.Plugin.Garnonex.Base;
 using selraDex.Plugin.Garnonex.Base.Service;
 using Garnonex.Plugin.Base.InteractionStats;

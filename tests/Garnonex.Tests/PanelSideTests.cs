@@ -6,7 +6,7 @@ using Autodesk.Revit.UI;
 using Garnonex.Plugin.Base.Panels.State;
 using Garnonex.Plugin.Base.Services;
 using Garnonex.Plugin.Chorus.Base.Service;
-using selraDex.Plugin.Garnonex.Base.Contollers;
+using selraDex.Plugin.Garnonex.Base.Controllers;
 using selraDex.Plugin.Garnonex.Base.Models;
 using selraDex.Plugin.Garnonex.Base.Models.Association;
 using selraDex.Plugin.Garnonex.Base.Scripting;

@@ -21,7 +21,7 @@ namespace selraDex.Plugin.Garnonex.Base
         /// <param name="documentController">Instance of Garnonex's Document controller.</param>
         public PluginFacade(
             global::Garnonex.Plugin.Base.UI.IPluginUiController uiController,
-            Contollers.IGarnonexRevitDocumentController documentController)
+            Controllers.IGarnonexRevitDocumentController documentController)
         {
             // The document controller argument is accepted but not stored; only the UI controller
             // is kept.

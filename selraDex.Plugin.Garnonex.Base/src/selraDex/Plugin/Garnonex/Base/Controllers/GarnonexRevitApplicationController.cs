@@ -5,12 +5,12 @@ using Garnonex.Plugin.Base.Panels.State;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
-using selraDex.Plugin.Garnonex.Base.Contollers;
+using selraDex.Plugin.Garnonex.Base.Controllers;
 using selraDex.Plugin.Garnonex.Base.Models;
 using selraDex.Plugin.Garnonex.Base.Models.Association;
 using selraDex.Plugin.Garnonex.Base.Service;
 
-namespace selraDex.Plugin.Garnonex.Base.Contollers
+namespace selraDex.Plugin.Garnonex.Base.Controllers
 {
     /// <summary>
     /// Keeps the document and selection state in the scripting service in step with Revit events.

@@ -1,4 +1,4 @@
-namespace selraDex.Plugin.Garnonex.Base.Contollers
+namespace selraDex.Plugin.Garnonex.Base.Controllers
 {
     /// <summary>
     /// Follows Revit's document and selection events for the web panel.
