@@ -39,9 +39,7 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
                 JToken t = JToken.Load(reader);
                 if (t.Type == JTokenType.Array)
                 {
-                    List<dynamic> list = t.ToObject<List<dynamic>>();
-                    var dictionary = new Dictionary<string, string>();
-                    return dictionary;
+                    return new Dictionary<string, string>();
                 }
                 else if (t.Type == JTokenType.Object)
                     return t.ToObject<Dictionary<string, string>>();
@@ -63,10 +61,9 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
 
             var payload = o.GetValue("payload").ToString();
 
-            // The payload type is known only at run time, so DeserializeObject<T>(string,
-            // JsonConverter[]) is found by reflection and closed over that type. If the result is
-            // not an IPayload, the cast yields null and Create then throws.
-            return Create((typeof(JsonConvert).GetMethods().FirstOrDefault(x => x.Name.Equals("DeserializeObject", StringComparison.OrdinalIgnoreCase) && x.IsGenericMethod && x.GetParameters().Length == 2 && x.GetParameters()[1].ParameterType == typeof(JsonConverter[]))).MakeGenericMethod(t).Invoke(null, new object[] { payload, new JsonConverter[] { new DictionaryReadConverterPatch() } }) as IPayload);
+            // The payload type is known only at run time. If the result is not an IPayload, the
+            // cast yields null and Create then throws.
+            return Create(JsonConvert.DeserializeObject(payload, t, new DictionaryReadConverterPatch()) as IPayload);
         }
         /// <summary>
         /// The payload class name must match an EventName member, ignoring case.

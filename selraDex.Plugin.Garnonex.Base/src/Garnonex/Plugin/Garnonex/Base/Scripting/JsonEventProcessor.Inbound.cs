@@ -15,15 +15,13 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
     using System.Linq;
     using System.Windows;
 
-    // Role of this class is to process incoming events and return result event for sending reply back to Chorus.
-    // If not event is returned NULL should be return for understanding that no response should be send to Chorus.
+    /// <summary>
+    /// Handlers are found by reflection on the name "Proc_" plus the event name, so renaming a
+    /// public Proc_ method silently breaks its event; each must take the payload type and a
+    /// RevitAccess and return an IPayload or null.
+    /// </summary>
     internal partial class JsonEventProcessor
     {
-        /// <summary>
-        /// Handlers are found by reflection on the name "Proc_" plus the event name, so renaming a
-        /// public Proc_ method silently breaks its event; each must take the payload type and a
-        /// RevitAccess and return an IPayload or null.
-        /// </summary>
         private IParametersService ParametersService;
         private IVersioningService VersioningService;
         private IDockablePanelService PanelService;
@@ -538,7 +536,6 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
                 assocObject.section_code = arg.section_code;
                 assocObject.schedule_id = arg.schedule_id;
                 assocObject.schedule_title = arg.schedule_name;
-                assocObject.product_code = arg.product_code;
                 assocObject.Set(elementIds);
             }
 

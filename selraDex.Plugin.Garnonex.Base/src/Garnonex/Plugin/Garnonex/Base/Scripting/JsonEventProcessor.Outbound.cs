@@ -17,8 +17,8 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
     using System.Windows;
 
     /// <summary>
-    /// Role of this class is to process incoming events and return result event for sending reply back to Chorus.
-    /// If not event is returned NULL should be return for understanding that no response should be send to Chorus.
+    /// Processes the events coming from Chorus and returns the event to send back as the reply, or
+    /// null when no reply is to be sent.
     /// </summary>
     internal partial class JsonEventProcessor
     {
@@ -101,7 +101,7 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
 
             var elementFamilyIds = ElementService.GetAllModelTypesIds(doc);
 
-            var materials = new Dictionary<ElementId, List<Model_Out>>();
+            var modelsByTypeId = new Dictionary<ElementId, List<Model_Out>>();
             // Types named by the specification but absent from the document are added too, so they
             // can be reported as missing.
             var allFamilyIds = new HashSet<ElementId>(elementFamilyIds);
@@ -113,22 +113,20 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
                     if (model != null)
                     {
                         var modelId = RevitTools.String2ElementId(model.model_id);
-                        // A null model_id or one that does not parse still needs to differ from
-                        // InvalidElementId to be used; the shown check does not reject a null
-                        // result.
+                        // A model_id that does not parse gives InvalidElementId and is skipped.
                         if (modelId != ElementId.InvalidElementId)
                         {
                             if (!allFamilyIds.Contains(modelId))
                             {
                                 allFamilyIds.Add(modelId);
                             }
-                            if (materials.ContainsKey(modelId))
+                            if (modelsByTypeId.ContainsKey(modelId))
                             {
-                                materials[modelId].Add(model);
+                                modelsByTypeId[modelId].Add(model);
                             }
                             else
                             {
-                                materials.Add(modelId, new List<Model_Out>()
+                                modelsByTypeId.Add(modelId, new List<Model_Out>()
                             {
                                 model
                             });
@@ -200,7 +198,7 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
                         elemDimensionParams = RevitParameterData.getDimensionData(element);
                     }
 
-                    materials.TryGetValue(elementFamilyId, out var elementModels);
+                    modelsByTypeId.TryGetValue(elementFamilyId, out var elementModels);
                     if (elementModels == null)
                     {
                         elementModels = new List<Model_Out>();
@@ -377,25 +375,25 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
 
             // Pass 0 checks the section's expected parameters and pass 1 the product type's; each
             // pass adds at most one issue.
-            const int outboundValueCount = 2;
+            const int passCount = 2;
             if (element != null)
             {
-                for (int helperFlag = 0; helperFlag < outboundValueCount; helperFlag++)
+                for (int pass = 0; pass < passCount; pass++)
                 {
-                    Dictionary<string, string> currentProductTypeSpecParams;
-                    if (helperFlag == 0)
+                    Dictionary<string, string> modelCurrentGarnonexSpecParams;
+                    if (pass == 0)
                     {
-                        currentProductTypeSpecParams = model?.section?.current_garnonexspec;
+                        modelCurrentGarnonexSpecParams = model?.section?.current_garnonexspec;
                     }
                     else
                     {
-                        currentProductTypeSpecParams = model?.product_type?.current_garnonexspec;
+                        modelCurrentGarnonexSpecParams = model?.product_type?.current_garnonexspec;
                     }
 
                     //garnonexspec parameters are different  (spec, section, case) 
-                    if (currentProductTypeSpecParams != null && currentProductTypeSpecParams.Count > 0)
+                    if (modelCurrentGarnonexSpecParams != null && modelCurrentGarnonexSpecParams.Count > 0)
                     {
-                        foreach (var asp in currentProductTypeSpecParams)
+                        foreach (var asp in modelCurrentGarnonexSpecParams)
                         {
                             // Schedule ids and names may be equal lists in another order, so they
                             // are compared after sorting.
@@ -477,7 +475,7 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
             return result;
         }
 
-        private List<ModelIssue> createMaterialIssues(Model_Out model, RevitAccess ra, ElementType element, List<SectionMaterial> elemetMaterials, bool elemIsAssociatedInCurrentProject)
+        private List<ModelIssue> createMaterialIssues(Model_Out model, RevitAccess ra, ElementType element, List<SectionMaterial> elementMaterials, bool elemIsAssociatedInCurrentProject)
         {
             var result = new List<ModelIssue>();
 
@@ -510,7 +508,7 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
                 {
                     // Materials are matched by id only; a name change on the same id is reported
                     // as changed details.
-                    var elemMat = elemetMaterials.Find(x => x.id == modelMat.id);
+                    var elemMat = elementMaterials.Find(x => x.id == modelMat.id);
                     //material is not used in the element/project
                     if (elemMat == null)
                     {
@@ -525,11 +523,11 @@ namespace Garnonex.Plugin.Garnonex.Base.Scripting
                     }
                     else
                     {
-                        const int outboundValueCount = 2;
-                        for (int helperFlag = 0; helperFlag < outboundValueCount; helperFlag++)
+                        const int passCount = 2;
+                        for (int pass = 0; pass < passCount; pass++)
                         {
                             Dictionary<string, string> modelCurrentGarnonexSpecParams;
-                            if (helperFlag == 0)
+                            if (pass == 0)
                             {
                                 modelCurrentGarnonexSpecParams = model?.section?.current_garnonexspec;
                             }

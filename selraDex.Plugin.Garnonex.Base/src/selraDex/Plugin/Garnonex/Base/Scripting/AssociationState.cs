@@ -164,12 +164,12 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
         public string schedule_id
         {
             get { return schedule_id_impl; }
-            set { schedule_id_impl = value == null ? null : value; }
+            set { schedule_id_impl = value; }
         }
         public string schedule_title
         {
             get { return schedule_title_impl; }
-            set { schedule_title_impl = value == null ? null : value; }
+            set { schedule_title_impl = value; }
         }
 
         public void CopyFrom(AssociationState other)
@@ -220,7 +220,7 @@ namespace selraDex.Plugin.Garnonex.Base.Scripting
         /// </summary>
         public Boolean isAssociated()
         {
-            return association_id == "" ? false : true;
+            return association_id != "";
         }
 
         // Utilities

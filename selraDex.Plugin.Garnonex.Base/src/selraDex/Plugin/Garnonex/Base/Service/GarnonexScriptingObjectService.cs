@@ -167,8 +167,7 @@ namespace selraDex.Plugin.Garnonex.Base.Service
         private void ScriptingObject_SelectInstancesOfType(string typeReference)
         {
             // Convert.ToInt64 throws for text that is not numeric; ids take the whole long range.
-            var intValue = Convert.ToInt64(typeReference);
-            _revitDocumentService.SelectInstanceOfType(intValue);
+            _revitDocumentService.SelectInstanceOfType(Convert.ToInt64(typeReference));
         }
         
         private CombinedState ScriptingObject_GetAllState()
