@@ -17,7 +17,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             PluginSettings settings = serviceProvider.GetService<PluginSettings>();
             // Launch failures are swallowed by the helper, so the event is logged even if nothing
             // opens.
-            ExtenralUtilitys.OpenURLOrFileLocation(settings.HelpLink_Feedback);
+            ExternalUtilities.OpenURLOrFileLocation(settings.HelpLink_Feedback);
             IInteractionStatLogger statlogger = serviceProvider.GetService<IInteractionStatLogger>();
             statlogger.LogEvent(InteractionEvent.CreateRibbonItem("Feedback"));
 

@@ -16,7 +16,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             PluginSettings settings = serviceProvider.GetService<PluginSettings>();
             // The helper swallows launch errors, so a bad link still leaves the command reporting
             // success.
-            ExtenralUtilitys.OpenURLOrFileLocation(settings.HelpLink_Support);
+            ExternalUtilities.OpenURLOrFileLocation(settings.HelpLink_Support);
             IInteractionStatLogger statlogger = serviceProvider.GetService<IInteractionStatLogger>();
             statlogger.LogEvent(InteractionEvent.CreateRibbonItem("Help"));
 

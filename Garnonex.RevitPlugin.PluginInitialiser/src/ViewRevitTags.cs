@@ -19,7 +19,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             string tagPath= Path.Combine(settings.AssetLocation, "tags");
             // A folder path opens in the shell's file browser through the same helper that handles
             // URLs.
-            ExtenralUtilitys.OpenURLOrFileLocation(tagPath);
+            ExternalUtilities.OpenURLOrFileLocation(tagPath);
             IInteractionStatLogger statlogger = serviceProvider.GetService<IInteractionStatLogger>();
             statlogger.LogEvent(InteractionEvent.CreateRibbonItem("QUAVOVEX Tags"));
 

@@ -173,7 +173,7 @@ namespace Garnonex.Tests
             typeof(PluginInitialiser).GetProperty(nameof(PluginInitialiser.ServiceProvider)).SetValue(null, services.BuildServiceProvider());
             // No browser here: a program that starts and ends stands in for opening the download page.
             _settings.DownloadLatestUrl = "/bin/true";
-            var commands = new IExternalCommand[] { new Update(), new ViewFeedback(), new ViewHelp(), new ViewRevitTags(), new AddBIMObjectStadard(), new UpdateObjects() };
+            var commands = new IExternalCommand[] { new Update(), new ViewFeedback(), new ViewHelp(), new ViewRevitTags(), new AddBIMObjectStandard(), new UpdateObjects() };
 
             foreach (var command in commands)
             {

@@ -2,7 +2,7 @@ using System.Diagnostics;
 
 namespace Garnonex.RevitPlugin.PluginInitialiser
 {
-    public static class ExtenralUtilitys
+    public static class ExternalUtilities
     {
         /// <summary>
         /// Shell execute lets one call open either a URL in the browser or a folder in the file

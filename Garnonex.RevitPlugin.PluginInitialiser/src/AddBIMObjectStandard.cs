@@ -8,7 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace Garnonex.RevitPlugin.PluginInitialiser
 {
     [TransactionAttribute(TransactionMode.Manual)]
-    public class AddBIMObjectStadard : IExternalCommand
+    public class AddBIMObjectStandard : IExternalCommand
     {
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
