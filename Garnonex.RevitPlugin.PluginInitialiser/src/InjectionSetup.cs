@@ -81,18 +81,18 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             // Factory that maps a panel type to its dockable panel service. Only
             // PanelType.Garnonex is mapped; any other type yields null, so callers need to check
             // the result.
-            serviceCollection.AddScoped<Func<PanelType, IDockablePanelService>>(sericeProvider =>
+            serviceCollection.AddScoped<Func<PanelType, IDockablePanelService>>(serviceProvider =>
             {
                 return (panelType) =>
                 {
                     if (panelType == PanelType.Garnonex)
-                        return sericeProvider.GetService<GarnonexPanelService>();
+                        return serviceProvider.GetService<GarnonexPanelService>();
 
                 
                     return null;
 
                 };
-            }); ;
+            });
             serviceCollection.AddScoped<IGarnonexScriptingObjectService, GarnonexScriptingObjectService>();
             serviceCollection.AddScoped<IGarnonexRevitDocumentService, GarnonexRevitDocumentService>();
 

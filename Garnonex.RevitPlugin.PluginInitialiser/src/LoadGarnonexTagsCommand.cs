@@ -108,9 +108,7 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
 
 
 
-            ServiceProvider serviceProvider2 = PluginInitialiser.ServiceProvider;
-
-            IInteractionStatLogger statlogger = serviceProvider2.GetService<IInteractionStatLogger>();
+            IInteractionStatLogger statlogger = serviceProvider.GetService<IInteractionStatLogger>();
             statlogger.LogEvent(InteractionEvent.CreateRibbonItem("Load GarnonexSpec Tags"));
             return Result.Succeeded;
         }

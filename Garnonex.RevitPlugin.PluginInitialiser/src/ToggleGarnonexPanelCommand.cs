@@ -17,7 +17,6 @@ namespace Garnonex.RevitPlugin.PluginInitialiser
             serviceProvider.GetService<IPluginUiController>().ToggleGarnonexPanel();
 
             IInteractionStatLogger statlogger = serviceProvider.GetService<IInteractionStatLogger>();
-            // This shares the "GarnonexSpec" event name with the tag-load command.
             statlogger.LogEvent(InteractionEvent.CreateRibbonItem("GarnonexSpec"));
 
             return Result.Succeeded;
